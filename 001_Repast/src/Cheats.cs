@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Carries no members and no behaviour.
+/// </summary>
+public class Cheats : MonoBehaviour
+{
+}
