@@ -1,4 +1,4 @@
-using Localization;
+using LocalizationSystem;
 using Repast.Controllers;
 using Repast.Data;
 using TMPro;
@@ -44,7 +44,7 @@ public class LargeSourcePicture : MonoBehaviour
     private void SetBackgroundInformationText(SourceData sourceData)
     {
         string backgroundInformationText = LocalizationSystem.Localization.Instance.GetLocalizedString(sourceData.description);
-        IList<BackgroundInformationData> unlockedBackgroundInformation = ScenarioController.Instance.scenarioProgress.GetUnlockedBackgroundInformation(sourceData);
+        IReadOnlyCollection<BackgroundInformationData> unlockedBackgroundInformation = ScenarioController.Instance.scenarioProgress.GetUnlockedBackgroundInformation(sourceData);
         // Each unlocked note is appended after a blank line, as two newlines, below the localized
         // description.
         foreach (BackgroundInformationData backgroundInformationData in unlockedBackgroundInformation)

@@ -1,5 +1,4 @@
-using Localization;
-using Popup;
+using LocalizationSystem;
 using Repast.Controllers;
 using Repast.UI;
 using UnityEngine;

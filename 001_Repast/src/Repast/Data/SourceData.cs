@@ -32,13 +32,13 @@ namespace Repast.Data
         [HideInInspector] public string setupError;
 
         /// <summary>
-        /// Always true here whatever parentSource holds.
+        /// True when the source has no parent, so it is available from the start.
         /// </summary>
         public bool OpenFromStart
         {
             get
             {
-                return true;
+                return parentSource == null;
             }
         }
 

@@ -197,8 +197,8 @@ namespace Repast.UI
 
             Hide();
 
-            // Child sources not yet unlocked are unlocked on leaving; the text built here isn't
-            // displayed, and both branches show the same screen.
+            // Child sources not yet unlocked are unlocked on leaving; their names are shown in a
+            // popup, and the map comes back once it is closed.
             var newAreas = source.GetChildSources().Where((s) => { return !ScenarioController.Instance.scenarioProgress.UnlockedSources.Contains(s); }).ToList();
             
             if (newAreas.Count > 0)
@@ -210,12 +210,11 @@ namespace Repast.UI
                     ScenarioController.Instance.scenarioProgress.UnlockSource(sourceData);
                 }
 
-                ScreenController.Instance.ShowScreen<SourcesOverviewScreen>(shiftLeft: true);
-                
+                Popup.Show("", text, () => ScreenController.Instance.ShowScreen<SourcesOverviewScreen>());
             }
             else
             {
-                ScreenController.Instance.ShowScreen<SourcesOverviewScreen>(shiftLeft: true);
+                ScreenController.Instance.ShowScreen<SourcesOverviewScreen>();
             }
         }
 

@@ -5,6 +5,7 @@ using Repast.Data;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -65,7 +66,7 @@ namespace Repast.UI
 
             button.onClick.AddListener(OnClicked);
 
-            SetOpen(true);
+            SetOpen(ScenarioController.Instance.scenarioProgress.UnlockedSources.Contains(sourceData));
 
             ScenarioController.Instance.scenarioProgress.onSourceUnlocked += OnNewSourceUnlocked;
 

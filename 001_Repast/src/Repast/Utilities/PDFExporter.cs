@@ -264,7 +264,7 @@ namespace Repast.Utilities
         {
             string path = Path.Combine(Application.persistentDataPath, filename);
             File.WriteAllBytes(path, bytes);
-            Process.Start(path);
+            Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
         }
 
         private static void SavePDFMobile(byte[] bytes, string filename)
@@ -317,10 +317,8 @@ namespace Repast.Utilities
             {
                 for(int y = 0; y < newHeight; y++)
                 {
-                    // Rounding can give exactly texture.width near the last column, which reads
-                    // the next row or runs past the end of the array.
-                    int originalX = Mathf.RoundToInt((float)x / newWidth * texture.width);
-                    int originalY = Mathf.RoundToInt((float)y / newHeight * texture.height);
+                    int originalX = Math.Min(Mathf.RoundToInt((float)x / newWidth * texture.width), texture.width - 1);
+                    int originalY = Math.Min(Mathf.RoundToInt((float)y / newHeight * texture.height), texture.height - 1);
 
                     resizedPixels[x + y * newWidth] = pixels[originalX + originalY * texture.width];
                 }
