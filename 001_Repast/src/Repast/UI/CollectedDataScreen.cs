@@ -83,6 +83,7 @@ namespace Repast.UI
             ScreenController.Instance.HideScreen<TimeAndScoreScreen>();
             ScreenController.Instance.HideScreen<SourceCredibilityScreen>();
             ScreenController.Instance.HideScreen<SourceInvestigationScreen>();
+            Hide();
             ScreenController.Instance.ShowScreen<SummaryScreen>();
         }
     }

@@ -62,6 +62,8 @@ namespace Repast.UI {
 
             scoreEffect.scoreIndicatorImage.sprite = newIndicatorImage;
 
+            scoreEffect.label.text = amount.ToString();
+
             scoreEffect.labelDescription.text = explanation;
         }
 
