@@ -103,7 +103,8 @@ namespace Player
 
         static IEnumerable<(GameObject, int)> Walk(Transform t, int depth)
         {
-            if (t == null || !t.gameObject.activeInHierarchy || Hidden(t.gameObject))
+            // A branch scaled to nothing draws nothing and takes no clicks, as in Unity.
+            if (t == null || !t.gameObject.activeInHierarchy || Hidden(t.gameObject) || t.localScale.x == 0f || t.localScale.y == 0f)
                 yield break;
             yield return (t.gameObject, depth);
             var children = new List<Transform>();

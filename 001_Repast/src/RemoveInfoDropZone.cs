@@ -8,7 +8,7 @@ public class RemoveInfoDropZone : MonoBehaviour, IDropHandler
 {
     /// <summary>
     /// A dragged object may carry both components. Each is handled on its own, so a note can be
-    /// recorded as ignored and also removed from its list.
+    /// recorded as ignored (and no longer a primary clue) and also removed from its list.
     /// </summary>
     public void OnDrop(PointerEventData eventData)
     {
@@ -18,6 +18,7 @@ public class RemoveInfoDropZone : MonoBehaviour, IDropHandler
         if (droppedNoteData != null)
         {
             ScenarioController.Instance.scenarioProgress.AddIgnoredInformation(droppedNoteData.Information);
+            ScenarioController.Instance.scenarioProgress.primaryInformation.Remove(droppedNoteData.Information);
         }
 
         if (droppedItem != null)

@@ -107,7 +107,8 @@ namespace Repast.UI
 
         /// <summary>
         /// The item lists are copied first because RemoveItem changes the list being iterated.
-        /// Afterward the map is replaced so tiles from the ended scenario are forgotten.
+        /// Afterward the map is replaced so tiles from the ended scenario are forgotten, and the
+        /// hint shows again over the emptied primary list.
         /// </summary>
         private void Cleanup()
         {
@@ -124,6 +125,7 @@ namespace Repast.UI
             }
 
             informationTiles = new Dictionary<InformationData, InformationNoteCollectedData>();
+            primaryCluesHint.SetActive(true);
         }
 
         public void AddInformation(InformationData information)
