@@ -35,6 +35,7 @@ public class FlipObject : MonoBehaviour
             StartCoroutine(FlipAnimation());
         else
         {
+            transform.localScale = Vector3.one;
             transform.rotation = Quaternion.identity;
             back.SetActive(Flipped);
             front.SetActive(!Flipped);

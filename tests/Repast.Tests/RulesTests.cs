@@ -67,7 +67,7 @@ namespace Repast.Tests
             }
         }
 
-        /// <summary>Unlocks fire once; notes move between pools; SetOrder reorders without duplicates; sources come in first-seen order.</summary>
+        /// <summary>Unlocks fire once; notes move between pools; SetOrder keeps one copy; sources in first-seen order.</summary>
         [Fact]
         public void ProgressPoolsAndOrder()
         {
@@ -106,7 +106,7 @@ namespace Repast.Tests
             Assert.Throws<KeyNotFoundException>(() => p.GetUnaquiredInformationData(Scenario("Jul_Name").sources[0]));
         }
 
-        /// <summary>Depth/width scores and their three bands; rank from score and use, negative score as 0, the top rank.</summary>
+        /// <summary>Depth/width scores and their three bands; rank from score and use, a negative score as 0.</summary>
         [Fact]
         public void DepthWidthAndRank()
         {

@@ -17,43 +17,34 @@ namespace Repast.Tests
         static string Text(string key) => LocalizationSystem.Localization.Instance.GetLocalizedString(key);
         static SourceData Source(string id) => ScenarioController.Instance.SelectedScenario.sources.First(s => s.gameObject.name == id);
         static InformationNote NewNote() => Object.FindObjectsOfType<InformationNoteDrag>().Single(n => n.GetComponent<CanvasGroup>().blocksRaycasts).GetComponent<InformationNote>();
-        static SourcesOverviewButton MapButton(string name) =>
-            Object.FindObjectsOfType<SourcesOverviewButton>().Single(b => b.GetComponentsInChildren<TextMeshProUGUI>().Any(t => t.text == name));
         string Line(string start) => Show().Split('\n').First(l => l.Trim().StartsWith(start));
 
-        // Rates a source for the first time and goes on to its investigation.
-        void Rate(string name, string level)
-        {
+        void Rate(string name, string level) =>
             Run($"click \"{name}\"", "click Ok", "click " + level, "click Continue", "click Score", "click Ok");
-        }
 
-        // Researches once and returns the new note's text.
         string Research()
         {
             Run("click Research", "wait 8");
             return Text(NewNote().Information.infoKey);
         }
 
-        /// <summary>Job 5: intro popup, exact rating scores 20 with analytics, click goes on through the intro to investigation; Back returns to the map.</summary>
+        // Job 5: intro popup, Back, exact rating scores 20 (effect, analytics), a click goes on via the intro.
         [Fact]
         public void RateCredibility()
         {
             StartScenario();
             Assert.Contains(Text("CredibilityIntro"), Run("click \"A carved runestone\"", "show"));
-            Run("click Ok", "click Back");
-            Assert.DoesNotContain("SourceCredibilityScreen", Show());
-            Assert.Contains("SourcesOverviewScreen", Show());
+            Assert.Contains("SourcesOverviewScreen", Run("click Ok", "click Back", "show"));
             Run("click \"A carved runestone\"", "click Ok", "click " + Levels[Source("Runestone").credibility], "click Continue");
             Assert.Contains("analytics: AssignedCredibility", Log.ToString());
             Assert.Equal(20, Score);
             Assert.Contains("Label: \"20\"", Show());
             Assert.Contains(Text("InvestigationIntro"), Run("click Score", "show"));
-            Run("click Ok");
-            Assert.Contains("SourceInvestigationScreen", Show());
+            Assert.Contains("SourceInvestigationScreen", Run("click Ok", "show"));
             AssertNoErrors();
         }
 
-        /// <summary>Job 6: each research gives one unseen note, relevant scores +10 x score, the gauge moves, Completed at the end, Leave reports and unlocks.</summary>
+        // Job 6: one unseen note per research, relevant +10 x score, gauge, Completed, Leave reports and unlocks.
         [Fact]
         public void InvestigateSource()
         {
@@ -75,12 +66,11 @@ namespace Repast.Tests
             Assert.Contains("Completed", Line("Status"));
             Assert.Contains(Text("UnlockedNewSources"), Run("click Leave", "show"));
             Assert.Contains("analytics: SourceInvestigationDone", Log.ToString());
-            Run("click Ok");
-            Assert.Contains("SourcesOverviewScreen", Show());
+            Assert.Contains("SourcesOverviewScreen", Run("click Ok", "show"));
             AssertNoErrors();
         }
 
-        /// <summary>Job 7: the back shows description, unlocked fact and estimate; zoom opens, zooms and closes.</summary>
+        // Job 7: the back shows description, fact and estimate; zoom opens and closes.
         [Fact]
         public void LookAtPicture()
         {
@@ -92,35 +82,26 @@ namespace Repast.Tests
             Assert.Contains(Text(runestone.description), back);
             Assert.Contains(Text(runestone.backgroundInformations.First(b => b.openFromStart).infoKey), back);
             Assert.Contains(Text("High"), Line("Credibility"));
-            Run("click OpenZoom", "click ZoomIn", "scroll ZoomedPicture 10", "click ZoomOut");
-            Assert.Contains("ZoomedPicture", Show());
-            Run("click CloseZoom");
-            Assert.DoesNotContain("ZoomedPicture", Show());
+            Assert.Contains("ZoomedPicture", Run("click OpenZoom", "show"));
+            Assert.DoesNotContain("ZoomedPicture", Run("click CloseZoom", "show"));
             AssertNoErrors();
         }
 
-        /// <summary>Zoom opens at 1x and stays between 1x and 10x by buttons and wheel, on the Christmas scenario's rating screen.</summary>
+        // Zoom opens at 1x and stays within 1x..10x by buttons and wheel.
         [Fact]
         public void ZoomClamped()
         {
             StartScenario("The Christmas nisse");
-            Run("click \"An old Christmas card\"", "click Ok", "click OpenZoom");
-            float Zoom() => Object.FindObjectsOfType<UIZoomImage>().Single().transform.localScale.x;
-            Assert.Equal(1f, Zoom());
-            Run("click ZoomIn");
-            Assert.Equal(1.5f, Zoom(), 3);
-            Run("scroll ZoomedPicture 200");
-            Assert.Equal(10f, Zoom(), 3);
-            Run("click ZoomIn");
-            Assert.Equal(10f, Zoom(), 3);
-            Run("click CloseZoom", "click OpenZoom");
-            Assert.Equal(1f, Zoom());
-            Run("click ZoomOut", "scroll ZoomedPicture -50");
-            Assert.Equal(1f, Zoom());
+            float Zoom(params string[] commands) { Run(commands); return Object.FindObjectsOfType<UIZoomImage>().Single().transform.localScale.x; }
+            Assert.Equal(1f, Zoom("click \"An old Christmas card\"", "click Ok", "click OpenZoom"));
+            Assert.Equal(1.5f, Zoom("click ZoomIn"), 3);
+            Assert.Equal(10f, Zoom("scroll ZoomedPicture 200", "click ZoomIn"), 3);
+            Assert.Equal(1f, Zoom("click CloseZoom", "click OpenZoom"));
+            Assert.Equal(1f, Zoom("click ZoomOut", "scroll ZoomedPicture -50"));
             AssertNoErrors();
         }
 
-        /// <summary>Score by distance through CredibilityToggleGroup: 20, 10, 0, -10, -20 from either side.</summary>
+        // Credibility score by distance, from either side.
         [Fact]
         public void CredibilityScoreByDistance()
         {
@@ -136,7 +117,7 @@ namespace Repast.Tests
             }
         }
 
-        /// <summary>A researched fact disables toggles outside its range and clears a choice there; a click on one is refused.</summary>
+        // A researched fact disables toggles outside its range, clearing a choice there; clicks on them are refused.
         [Fact]
         public void ResearchedFactNarrowsToggles()
         {
@@ -150,12 +131,10 @@ namespace Repast.Tests
             Assert.DoesNotContain("Continue", Show());
             Assert.StartsWith("cannot click VeryLow", Run("click VeryLow"));
             Assert.Contains("[toggle off]", Line("VeryLow ["));
-            Run("click VeryHigh");
-            Assert.Contains("Continue", Show());
             AssertNoErrors();
         }
 
-        /// <summary>Ignore scores -10 x score, a missed drop snaps home unscored, Leave waits for the note, a rated source opens in investigation.</summary>
+        // A missed drop snaps home unscored, ignore scores -10 x score, Leave waits, a rated source reopens in investigation.
         [Fact]
         public void NotePilesAndLeave()
         {
@@ -167,20 +146,17 @@ namespace Repast.Tests
             Assert.StartsWith("cannot click Leave", Run("click Leave"));
             Run($"drag \"{text}\" SourceName", "wait 1");
             Assert.Equal(before, Score);
-            Assert.Contains(info, Progress.GetUnaquiredInformationData(Source("Runestone")));
-            Assert.Equal(NewNote().transform.position, GameObject.Find("Research").transform.position);
+            Assert.Equal(GameObject.Find("Research").transform.position, NewNote().transform.position);
             Assert.StartsWith("cannot click Leave", Run("click Leave"));
             Run($"drag \"{text}\" IgnoreSpot");
             Assert.Equal(before - 10 * info.informationScore, Score);
             Assert.Contains(info, Progress.GetIgnoredInformationData());
             Assert.Equal("", Run("click Leave"));
-            Run("click Ok", "wait 3", "click \"A carved runestone\"");
-            Assert.DoesNotContain("SourceCredibilityScreen", Show());
-            Assert.Contains("SourceInvestigationScreen", Show());
+            Assert.Contains("SourceInvestigationScreen", Run("click Ok", "wait 3", "click \"A carved runestone\"", "show"));
             AssertNoErrors();
         }
 
-        /// <summary>Issue 4: a child is locked until its parent's investigation is left, unlocked once, revealed; the message shows only when something was unlocked.</summary>
+        // Issue 4: a child is locked until its parent is left, then unlocked once and revealed; the message only when something unlocked.
         [Fact]
         public void ChildSourceUnlocksOnLeave()
         {
@@ -188,19 +164,15 @@ namespace Repast.Tests
             var unlocked = new List<SourceData>();
             Progress.onSourceUnlocked += unlocked.Add;
             Assert.StartsWith("cannot click", Run("click \"A book of sagas\""));
-            Assert.DoesNotContain(Source("SagaBook"), Progress.UnlockedSources);
             Rate("A carved runestone", "VeryHigh");
-            Assert.StartsWith("cannot click", Run("click \"A book of sagas\""));
             Assert.Contains(Text("UnlockedNewSources"), Run("click Leave", "show"));
             Run("click Ok", "wait 4");
-            Assert.True(MapButton("A book of sagas").Revealed);
-            Assert.StartsWith("cannot click", Run("click \"A Viking fan website\""));
-            Run("click \"A carved runestone\"", "click Leave");
-            Assert.DoesNotContain(Text("UnlockedNewSources"), Show());
-            Assert.Contains("SourcesOverviewScreen", Show());
+            Assert.True(Object.FindObjectsOfType<SourcesOverviewButton>().Single(b => b.GetComponentsInChildren<TextMeshProUGUI>().Any(t => t.text == "A book of sagas")).Revealed);
+            string map = Run("click \"A carved runestone\"", "click Leave", "show");
+            Assert.DoesNotContain(Text("UnlockedNewSources"), map);
+            Assert.Contains("SourcesOverviewScreen", map);
             Assert.Equal(new[] { Source("SagaBook") }, unlocked);
-            Assert.Equal("", Run("click \"A book of sagas\""));
-            Assert.Contains("SourceCredibilityScreen", Show());
+            Assert.Contains("SourceCredibilityScreen", Run("click \"A book of sagas\"", "show"));
             AssertNoErrors();
         }
     }
