@@ -26,11 +26,8 @@ namespace TMPro
         public class OptionData
         {
             public string text;
-            public Sprite image;
             public OptionData() { }
             public OptionData(string text) { this.text = text; }
-            public OptionData(Sprite image) { this.image = image; }
-            public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
         }
 
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
@@ -47,7 +44,6 @@ namespace TMPro
         // Setting a new value (clamped to the options) shows it and fires onValueChanged; with no
         // options, or the same value, nothing happens.
         public int value { get => m_Value; set => SetValue(value); }
-        public void SetValueWithoutNotify(int input) { SetValue(input, false); }
 
         private void SetValue(int input, bool sendCallback = true)
         {
@@ -66,8 +62,5 @@ namespace TMPro
             var options = this.options;
             m_CaptionText.text = options.Count > 0 ? options[Mathf.Clamp(m_Value, 0, options.Count - 1)].text : "";
         }
-
-        public void AddOptions(List<string> optionList) { foreach (var o in optionList) options.Add(new OptionData(o)); RefreshShownValue(); }
-        public void ClearOptions() { options.Clear(); m_Value = 0; RefreshShownValue(); }
     }
 }

@@ -22,58 +22,29 @@ namespace UnityEngine.EventSystems
 
     public abstract class AbstractEventData
     {
-        protected bool m_Used;
-        public virtual bool used => m_Used;
-        public virtual void Use() { m_Used = true; }
-        public virtual void Reset() { m_Used = false; }
     }
 
     public class BaseEventData : AbstractEventData
     {
         public BaseEventData(EventSystem eventSystem) { this.eventSystem = eventSystem; }
         public EventSystem eventSystem { get; }
-        public GameObject selectedObject { get; set; }
-    }
-
-    public struct RaycastResult
-    {
-        public GameObject gameObject;
-        public float distance;
-        public int depth;
-        public Vector3 worldPosition;
-        public Vector2 screenPosition;
-        public bool isValid => gameObject != null;
-        public void Clear() { this = default; }
     }
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+        public enum InputButton { Left = 0 }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
-        public int pointerId = -1;
         public Vector2 position;
         public Vector2 delta;
         public Vector2 pressPosition;
         public Vector2 scrollDelta;
-        public GameObject pointerEnter;
         public GameObject pointerPress;
-        public GameObject rawPointerPress;
-        public GameObject lastPress;
         public GameObject pointerDrag;
-        public RaycastResult pointerCurrentRaycast;
-        public RaycastResult pointerPressRaycast;
-        public List<GameObject> hovered = new List<GameObject>();
-        public bool eligibleForClick;
-        public float clickTime;
         public int clickCount;
-        public bool useDragThreshold = true;
         public bool dragging;
         public InputButton button = InputButton.Left;
-
-        public bool IsPointerMoving() => delta.sqrMagnitude > 0f;
-        public bool IsScrolling() => scrollDelta.sqrMagnitude > 0f;
     }
 
     public interface IEventSystemHandler { }
@@ -104,8 +75,6 @@ namespace UnityEngine.EventSystems
 
         private static PointerEventData P(BaseEventData d) => ValidateEventData<PointerEventData>(d);
 
-        public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } = (h, d) => h.OnPointerEnter(P(d));
-        public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } = (h, d) => h.OnPointerExit(P(d));
         public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, d) => h.OnPointerDown(P(d));
         public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, d) => h.OnPointerUp(P(d));
         public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, d) => h.OnPointerClick(P(d));
@@ -115,8 +84,6 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IEndDragHandler> endDragHandler { get; } = (h, d) => h.OnEndDrag(P(d));
         public static EventFunction<IDropHandler> dropHandler { get; } = (h, d) => h.OnDrop(P(d));
         public static EventFunction<IScrollHandler> scrollHandler { get; } = (h, d) => h.OnScroll(P(d));
-        public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
-        public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
 
         // A component gets events when it implements T and, if it is a Behaviour, is active and enabled.
         private static bool ShouldSendToComponent<T>(Component component) where T : IEventSystemHandler

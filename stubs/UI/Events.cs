@@ -18,8 +18,6 @@ namespace UnityEngine.Events
         protected void AddCall(Delegate call) { if (call != null) Listeners.Add(call); }
         protected void RemoveCall(Delegate call) { Listeners.RemoveAll(d => d.Equals(call)); }
         protected Delegate[] Calls() => listeners == null ? Array.Empty<Delegate>() : listeners.ToArray();
-
-        public void RemoveAllListeners() { Listeners.Clear(); }
     }
 
     [Serializable]
@@ -34,7 +32,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> call in Calls()) call(arg0); }
     }
 }

@@ -23,11 +23,7 @@ namespace UnityEngine.UI
 
         public RectTransform content { get => m_Content; set => m_Content = value; }
         public RectTransform viewport { get => m_Viewport; set => m_Viewport = value; }
-        public bool horizontal { get => m_Horizontal; set => m_Horizontal = value; }
-        public bool vertical { get => m_Vertical; set => m_Vertical = value; }
-        public float scrollSensitivity { get => m_ScrollSensitivity; set => m_ScrollSensitivity = value; }
         public ScrollRectEvent onValueChanged { get => m_OnValueChanged ??= new ScrollRectEvent(); set => m_OnValueChanged = value; }
-        public Vector2 velocity { get => Vector2.zero; set { } }
 
         protected RectTransform viewRect => m_Viewport != null ? m_Viewport : transform as RectTransform;
 
@@ -65,8 +61,6 @@ namespace UnityEngine.UI
             if (m_Horizontal && !m_Vertical) { if (Mathf.Abs(delta.y) > Mathf.Abs(delta.x)) delta.x = delta.y; delta.y = 0; }
             MoveContentTo((Vector2)m_Content.localPosition + delta * m_ScrollSensitivity);
         }
-
-        public void StopMovement() { }
 
         // Moves the content (local position) along the enabled axes, then clamps it to the viewport.
         private void MoveContentTo(Vector2 target)

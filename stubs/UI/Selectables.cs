@@ -11,11 +11,9 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
     {
         [SerializeField] private bool m_Interactable = true;
-        [SerializeField] private Graphic m_TargetGraphic;
         [NonSerialized] private bool isPointerDown, isPointerInside, hasSelection;
 
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
-        public Graphic targetGraphic { get => m_TargetGraphic; set => m_TargetGraphic = value; }
 
         // interactable and every CanvasGroup above allows interaction (ignoreParentGroups ends the walk).
         public virtual bool IsInteractable()
@@ -52,7 +50,6 @@ namespace UnityEngine.UI
         public virtual void OnPointerExit(PointerEventData eventData) { isPointerInside = false; }
         public virtual void OnSelect(BaseEventData eventData) { hasSelection = true; }
         public virtual void OnDeselect(BaseEventData eventData) { hasSelection = false; }
-        public virtual void Select() { hasSelection = true; }
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -191,16 +188,7 @@ namespace UnityEngine.UI
         public SliderEvent onValueChanged { get => m_OnValueChanged ??= new SliderEvent(); set => m_OnValueChanged = value; }
         public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value); } }
         public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value); } }
-        public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value); } }
         public virtual float value { get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; set => Set(value); }
-
-        public float normalizedValue
-        {
-            get => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value);
-            set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value);
-        }
-
-        public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
 
         protected virtual void Set(float input, bool sendCallback = true)
         {

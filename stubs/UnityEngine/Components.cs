@@ -5,8 +5,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
-
     public sealed class Canvas : Behaviour
     {
         public delegate void WillRenderCanvases();
@@ -24,26 +22,8 @@ namespace UnityEngine
         }
 
         [SerializeField] Camera m_Camera;
-        [SerializeField] RenderMode m_RenderMode = RenderMode.ScreenSpaceOverlay;
-        [SerializeField] int m_SortingOrder;
-        [SerializeField] bool m_OverrideSorting;
 
         public Camera worldCamera { get => m_Camera; set => m_Camera = value; }
-        public RenderMode renderMode { get => m_RenderMode; set => m_RenderMode = value; }
-        public int sortingOrder { get => m_SortingOrder; set => m_SortingOrder = value; }
-        public bool overrideSorting { get => m_OverrideSorting; set => m_OverrideSorting = value; }
-        public float scaleFactor { get; set; } = 1f;
-        public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
-        public Canvas rootCanvas
-        {
-            get
-            {
-                Canvas top = this;
-                for (var t = transform.parent; t != null; t = t.parent)
-                    if (t.GetComponent<Canvas>() is Canvas c) top = c;
-                return top;
-            }
-        }
     }
 
     public sealed class CanvasGroup : Behaviour
@@ -63,8 +43,6 @@ namespace UnityEngine
     {
         // No camera renders here: UI is screen space, one pixel one world unit.
         public static Camera main => null;
-        public Vector3 WorldToScreenPoint(Vector3 p) => p;
-        public Vector3 ScreenToWorldPoint(Vector3 p) => p;
     }
 
     public sealed class AnimationClip : Object
@@ -115,52 +93,27 @@ namespace UnityEngine
             }
         }
 
-        public float speed { get; set; } = 1f;
         public void Play(string stateName) => CurrentState = stateName;
-        public void Play(string stateName, int layer) => Play(stateName);
-        public void Play(string stateName, int layer, float normalizedTime) => Play(stateName);
-        public void SetTrigger(string name) { }
-        public void ResetTrigger(string name) { }
-        public void SetBool(string name, bool value) { }
-        public void SetFloat(string name, float value) { }
-        public void SetInteger(string name, int value) { }
     }
 
     public sealed class Shader : Object
     {
         public static Shader Find(string name) => new Shader { name = name };
-        public static int PropertyToID(string name) => name.GetHashCode();
     }
 
     public class Material : Object
     {
         readonly Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 
         public Material() { }
         public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source)
-        {
-            shader = source.shader;
-            name = source.name;
-            foreach (var p in source.vectors) vectors[p.Key] = p.Value;
-            foreach (var p in source.floats) floats[p.Key] = p.Value;
-            foreach (var p in source.colors) colors[p.Key] = p.Value;
-        }
 
         public Shader shader { get; set; }
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get; set; }
 
         public void SetVector(string name, Vector4 value) => vectors[name] = value;
         public Vector4 GetVector(string name) => vectors.TryGetValue(name, out var v) ? v : Vector4.zero;
         public void SetFloat(string name, float value) => floats[name] = value;
         public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
-        public void SetColor(string name, Color value) => colors[name] = value;
-        public Color GetColor(string name) => colors.TryGetValue(name, out var v) ? v : Color.white;
-        public void SetInt(string name, int value) => floats[name] = value;
-        public int GetInt(string name) => (int)GetFloat(name);
-        public bool HasProperty(string name) => vectors.ContainsKey(name) || floats.ContainsKey(name) || colors.ContainsKey(name);
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's coroutines (UnityEngine.Coroutine, YieldInstruction, WaitForSeconds, WaitWhile, WaitUntil, CustomYieldInstruction), written for this port.
+// Stand-in for Unity's coroutines (UnityEngine.Coroutine, YieldInstruction, WaitForSeconds, WaitWhile, CustomYieldInstruction), written for this port.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,9 +14,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-
     // Yielded as a nested enumerator: it keeps the coroutine waiting a frame at a time while keepWaiting.
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -31,20 +28,6 @@ namespace UnityEngine
         readonly Func<bool> predicate;
         public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
         public override bool keepWaiting => predicate();
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float until;
-        public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting => Time.realtimeSinceStartup < until - 1e-5f;
     }
 
     public sealed class Coroutine : YieldInstruction

@@ -137,7 +137,6 @@ namespace StandIn
 
         internal static void AddRoot(GameObject go) { if (!go.isAsset && !roots.Contains(go)) roots.Add(go); }
         internal static void RemoveRoot(GameObject go) => roots.Remove(go);
-        internal static int RootIndex(GameObject go) => roots.IndexOf(go);
         internal static void SetRootIndex(GameObject go, int index)
         {
             if (!roots.Remove(go)) return;
@@ -167,11 +166,6 @@ namespace StandIn
             try { return m.Invoke(c, null); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
             return null;
-        }
-
-        internal static void SendMessage(GameObject go, string name)
-        {
-            foreach (var c in go.components.ToArray()) if (!c.destroyed) Call(c, name);
         }
 
         static bool Enabled(Component c) => !(c is Behaviour b) || b.enabled;

@@ -14,7 +14,6 @@ namespace UnityEngine
         internal bool destroyed;
 
         public virtual string name { get => objectName; set => objectName = value ?? ""; }
-        public int GetInstanceID() => instanceId;
         public override string ToString() => name + " (" + GetType().FullName + ")";
         public override bool Equals(object other) => ReferenceEquals(this, other);
         public override int GetHashCode() => instanceId;
@@ -29,25 +28,11 @@ namespace UnityEngine
             return ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => !IsNull(o);
 
         public static T Instantiate<T>(T original) where T : Object => (T)Cloning.Instantiate(original, null, false);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloning.Instantiate(original, parent, false);
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
             (T)Cloning.Instantiate(original, parent, worldPositionStays);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-            Instantiate(original, position, rotation, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            var clone = (T)Cloning.Instantiate(original, parent, false);
-            var t = (clone as GameObject)?.transform ?? (clone as Component)?.transform;
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            return clone;
-        }
-        public static Object Instantiate(Object original) => Cloning.Instantiate(original, null, false);
-        public static Object Instantiate(Object original, Transform parent) => Cloning.Instantiate(original, parent, false);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) =>
-            Cloning.Instantiate(original, parent, instantiateInWorldSpace);
 
         public static void Destroy(Object obj) => Destroy(obj, 0f);
         public static void Destroy(Object obj, float t)
@@ -55,19 +40,7 @@ namespace UnityEngine
             if (IsNull(obj)) return;
             Engine.ScheduleDestroy(obj, t);
         }
-        public static void DestroyImmediate(Object obj) => DestroyImmediate(obj, false);
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-        {
-            if (IsNull(obj)) return;
-            Lifecycle.DestroyNow(obj);
-        }
-        public static void DontDestroyOnLoad(Object target) { }
 
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            var all = FindObjectsOfType<T>();
-            return all.Length > 0 ? all[0] : null;
-        }
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType<T>(false);
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
         {
@@ -78,18 +51,6 @@ namespace UnityEngine
                 if (go is T g) { result.Add(g); continue; }
                 foreach (var c in go.components)
                     if (c is T tc && (includeInactive || !(c is Behaviour b) || b.enabled)) result.Add(tc);
-            }
-            return result.ToArray();
-        }
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            var result = new List<Object>();
-            foreach (var go in Engine.SceneObjects())
-            {
-                if (!go.activeInHierarchy) continue;
-                if (type.IsInstanceOfType(go)) { result.Add(go); continue; }
-                foreach (var c in go.components)
-                    if (type.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled)) result.Add(c);
             }
             return result.ToArray();
         }
@@ -137,7 +98,6 @@ namespace UnityEngine
         }
         internal bool InScene => !isAsset && !destroyed;
         public string tag { get; set; } = "Untagged";
-        public bool CompareTag(string t) => tag == t;
         public int layer { get; set; }
 
         public void SetActive(bool value)
@@ -189,29 +149,15 @@ namespace UnityEngine
             return null;
         }
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-        public Component GetComponent(string type)
-        {
-            foreach (var c in components) if (!c.destroyed && c.GetType().Name == type) return c;
-            return null;
-        }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
-        public Component[] GetComponents(Type type)
-        {
-            var list = new List<Component>();
-            foreach (var c in components) if (!c.destroyed && type.IsInstanceOfType(c)) list.Add(c);
-            return list.ToArray();
-        }
         public T[] GetComponents<T>()
         {
             var list = new List<T>();
             foreach (var c in components) if (!c.destroyed && c is T t) list.Add(t);
             return list.ToArray();
         }
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             if (!includeInactive && !activeInHierarchy) return null;
@@ -231,14 +177,6 @@ namespace UnityEngine
             CollectInChildren(list, includeInactive);
             return list.ToArray();
         }
-        public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); CollectInChildren(results, includeInactive); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            var list = new List<Component>();
-            CollectInChildren(list, includeInactive);
-            return list.FindAll(type.IsInstanceOfType).ToArray();
-        }
         void CollectInChildren<T>(List<T> list, bool includeInactive)
         {
             if (!includeInactive && !activeInHierarchy) return;
@@ -248,7 +186,6 @@ namespace UnityEngine
 
         public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
         public T GetComponentInParent<T>(bool includeInactive) => (T)(object)GetComponentInParent(typeof(T), includeInactive);
-        public Component GetComponentInParent(Type type) => GetComponentInParent(type, false);
         public Component GetComponentInParent(Type type, bool includeInactive)
         {
             for (var t = transformRef; t != null; t = t.parentRef)
@@ -259,18 +196,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            for (var t = transformRef; t != null; t = t.parentRef)
-            {
-                if (!includeInactive && !t.gameObjectRef.activeInHierarchy) continue;
-                list.AddRange(t.gameObjectRef.GetComponents<T>());
-            }
-            return list.ToArray();
-        }
-
-        public void SendMessage(string methodName) => Lifecycle.SendMessage(this, methodName);
 
         public static GameObject Find(string name)
         {
@@ -286,28 +211,12 @@ namespace UnityEngine
         public GameObject gameObject => gameObjectRef;
         public Transform transform => gameObjectRef?.transform;
         public override string name { get => gameObjectRef?.name; set { if (gameObjectRef != null) gameObjectRef.name = value; } }
-        public string tag { get => gameObjectRef.tag; set => gameObjectRef.tag = value; }
-        public bool CompareTag(string t) => gameObjectRef.CompareTag(t);
 
-        public Component GetComponent(Type type) => gameObjectRef.GetComponent(type);
         public T GetComponent<T>() => gameObjectRef.GetComponent<T>();
-        public bool TryGetComponent<T>(out T component) => gameObjectRef.TryGetComponent(out component);
-        public Component[] GetComponents(Type type) => gameObjectRef.GetComponents(type);
         public T[] GetComponents<T>() => gameObjectRef.GetComponents<T>();
-        public void GetComponents<T>(List<T> results) => gameObjectRef.GetComponents(results);
         public T GetComponentInChildren<T>() => gameObjectRef.GetComponentInChildren<T>();
-        public T GetComponentInChildren<T>(bool includeInactive) => gameObjectRef.GetComponentInChildren<T>(includeInactive);
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) => gameObjectRef.GetComponentInChildren(type, includeInactive);
         public T[] GetComponentsInChildren<T>() => gameObjectRef.GetComponentsInChildren<T>();
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObjectRef.GetComponentsInChildren<T>(includeInactive);
-        public void GetComponentsInChildren<T>(List<T> results) => gameObjectRef.GetComponentsInChildren(results);
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => gameObjectRef.GetComponentsInChildren(includeInactive, results);
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => gameObjectRef.GetComponentsInChildren(type, includeInactive);
         public T GetComponentInParent<T>() => gameObjectRef.GetComponentInParent<T>();
-        public T GetComponentInParent<T>(bool includeInactive) => gameObjectRef.GetComponentInParent<T>(includeInactive);
-        public Component GetComponentInParent(Type type) => gameObjectRef.GetComponentInParent(type);
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => gameObjectRef.GetComponentsInParent<T>(includeInactive);
-        public void SendMessage(string methodName) => gameObjectRef.SendMessage(methodName);
 
         // Lifecycle bookkeeping (see Lifecycle).
         internal bool awoken, enabledCalled, started;
@@ -350,15 +259,9 @@ namespace UnityEngine
         {
             if (routine != null && routine.owner == this) routine.Stop();
         }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var c in coroutines.ToArray()) if (c.root == routine) c.Stop();
-        }
         public void StopAllCoroutines()
         {
             foreach (var c in coroutines.ToArray()) c.Stop();
         }
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

@@ -33,8 +33,6 @@ namespace UnityEngine
         public virtual int height { get; set; }
     }
 
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-
     // Pixels are kept row by row from the bottom row up, as Unity does.
     public class Texture2D : Texture
     {
@@ -46,23 +44,11 @@ namespace UnityEngine
             w = width; h = height;
             pixels = new Color[width * height];
         }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
 
         public override int width { get => w; set { } }
         public override int height { get => h; set { } }
-        public bool isReadable => true;
 
         public Color[] GetPixels() => (Color[])pixels.Clone();
-        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-        {
-            CheckBlock(x, y, blockWidth, blockHeight);
-            var r = new Color[blockWidth * blockHeight];
-            for (int j = 0; j < blockHeight; j++)
-                Array.Copy(pixels, (y + j) * w + x, r, j * blockWidth, blockWidth);
-            return r;
-        }
-        public Color GetPixel(int x, int y) => pixels[Math.Clamp(y, 0, h - 1) * w + Math.Clamp(x, 0, w - 1)];
-        public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < w && y < h) pixels[y * w + x] = c; }
         public void SetPixels(Color[] colors)
         {
             if (colors == null || colors.Length != pixels.Length) throw new ArgumentException("Array size must be at least width*height");
@@ -80,9 +66,6 @@ namespace UnityEngine
             if (x < 0 || y < 0 || bw < 0 || bh < 0 || x + bw > w || y + bh > h)
                 throw new ArgumentException("Texture rectangle is out of bounds (" + x + " + " + bw + " > " + w + " or " + y + " + " + bh + " > " + h + ")");
         }
-        public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
         public byte[] EncodeToPNG()
         {
@@ -132,7 +115,6 @@ namespace UnityEngine
         static string Root => Path.Combine(AppContext.BaseDirectory, "Resources");
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static Object Load(string path, Type type)
         {
             if (path == null) return null;
@@ -147,7 +129,6 @@ namespace UnityEngine
         }
 
         public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
         public static Object[] LoadAll(string path, Type type)
         {
             var dir = FindDirectory(path ?? "");
@@ -162,9 +143,6 @@ namespace UnityEngine
             }
             return result.ToArray();
         }
-
-        public static void UnloadAsset(Object asset) { }
-        public static void UnloadUnusedAssets() { }
 
         static string[] Extensions(Type type)
         {

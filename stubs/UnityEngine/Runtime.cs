@@ -1,4 +1,4 @@
-// Stand-in for Unity's runtime services (UnityEngine Time, Random, Debug, Application, Input, KeyCode, Screen), written for this port.
+// Stand-in for Unity's runtime services (UnityEngine Time, Random, Debug, Application, Input, KeyCode), written for this port.
 using System;
 using System.IO;
 using StandIn;
@@ -9,15 +9,9 @@ namespace UnityEngine
     public static class Time
     {
         public static float time => (float)Engine.Now;
-        public static double timeAsDouble => Engine.Now;
         public static float deltaTime => Engine.FrameTime;
-        public static float unscaledTime => (float)Engine.Now;
         public static float unscaledDeltaTime => Engine.FrameTime;
-        public static float smoothDeltaTime => Engine.FrameTime;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float realtimeSinceStartup => (float)Engine.Now;
-        public static float timeSinceLevelLoad => (float)Engine.Now;
-        public static int frameCount => Engine.frameCount;
         public static float timeScale { get; set; } = 1f;
     }
 
@@ -52,31 +46,17 @@ namespace UnityEngine
             return minInclusive + (int)(Next() % (uint)(maxExclusive - minInclusive));
         }
         public static float Range(float minInclusive, float maxInclusive) => minInclusive + value * (maxInclusive - minInclusive);
-        public static Vector2 insideUnitCircle
-        {
-            get { float a = value * 2f * Mathf.PI, r = Mathf.Sqrt(value); return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r); }
-        }
     }
 
     public static class Debug
     {
-        public static void Log(object message) => Console.Out.WriteLine("log: " + message);
-        public static void Log(object message, Object context) => Log(message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Console.Out.WriteLine("warning: " + message);
-        public static void LogWarning(object message, Object context) => LogWarning(message);
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
         public static void LogError(object message) => Error("error: " + message);
-        public static void LogError(object message, Object context) => LogError(message);
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception exception)
         {
             Error("error: " + exception.GetType().Name + ": " + exception.Message);
             Console.Error.WriteLine(exception);
         }
-        public static void LogException(Exception exception, Object context) => LogException(exception);
-        public static void Assert(bool condition) { if (!condition) LogError("Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) LogError(message); }
 
         static void Error(string line)
         {
@@ -87,8 +67,8 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
-        LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17
+        IPhonePlayer = 8, Android = 11,
+        LinuxPlayer = 13, WebGLPlayer = 17
     }
 
     public static class Application
@@ -104,10 +84,6 @@ namespace UnityEngine
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static bool isEditor => false;
         public static bool isPlaying => true;
-        public static bool isMobilePlatform => false;
-        public static string productName => "Repast";
-        public static string companyName => "";
-        public static string dataPath => AppContext.BaseDirectory;
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
         public static string persistentDataPath
         {
@@ -121,40 +97,19 @@ namespace UnityEngine
                 return path;
             }
         }
-        public static void OpenURL(string url) => Console.Out.WriteLine("open: " + url);
-        public static void Quit() { }
     }
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
         A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        Mouse0 = 323, Mouse1, Mouse2
+        UpArrow = 273, DownArrow, RightArrow, LeftArrow
     }
 
     // Keys and clicks the start program sends are seen for one frame.
     public static class Input
     {
         public static bool GetKeyDown(KeyCode key) => Engine.keysNow.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => Engine.keysNow.Contains(key);
-        public static bool GetKey(KeyCode key) => Engine.keysNow.Contains(key);
         public static bool GetMouseButtonUp(int button) => Engine.mouseNow.Contains(button);
-        public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButton(int button) => false;
-        public static bool anyKeyDown => Engine.keysNow.Count > 0;
-        public static Vector3 mousePosition => Vector3.zero;
-        public static Vector2 mouseScrollDelta => Vector2.zero;
-        public static int touchCount => 0;
-    }
-
-    public static class Screen
-    {
-        public static int width => 1920;
-        public static int height => 1080;
-        public static float dpi => 96f;
     }
 }
