@@ -190,6 +190,8 @@ namespace Repast.Tests
             Assert.Equal(new[] { notes[3], notes[0] }, Progress.GetIgnoredInformationData().Select(Text));
             Assert.DoesNotContain(Progress.primaryInformation, i => Text(i) == notes[0]);
             Assert.Equal(2, Count(Window(), "InformationTile(Clone)"));
+            Run($"drag \"{notes[1]}\" Bin", $"drag \"{notes[2]}\" Bin");
+            Assert.Contains("Drag your primary clues here", Window());
             AssertNoErrors();
         }
     }

@@ -33,6 +33,16 @@ namespace Repast.UI
             includedInformationTiles.onItemTransfered += RemoveFromPrimary;
 
             primaryInformationTiles.onItemTransfered += AddToPrimary;
+            primaryInformationTiles.onItemRemoved += PrimaryItemRemoved;
+        }
+
+        /// <summary>
+        /// Raised when a tile leaves the primary list for good, on the bin or at a scenario's end;
+        /// the hint shows again once that list is empty.
+        /// </summary>
+        private void PrimaryItemRemoved(GameObject item)
+        {
+            primaryCluesHint.gameObject.SetActive(primaryInformationTiles.items.Count == 0);
         }
 
         /// <summary>
@@ -107,8 +117,7 @@ namespace Repast.UI
 
         /// <summary>
         /// The item lists are copied first because RemoveItem changes the list being iterated.
-        /// Afterward the map is replaced so tiles from the ended scenario are forgotten, and the
-        /// hint shows again over the emptied primary list.
+        /// Afterward the map is replaced so tiles from the ended scenario are forgotten.
         /// </summary>
         private void Cleanup()
         {
@@ -125,7 +134,6 @@ namespace Repast.UI
             }
 
             informationTiles = new Dictionary<InformationData, InformationNoteCollectedData>();
-            primaryCluesHint.SetActive(true);
         }
 
         public void AddInformation(InformationData information)
