@@ -92,7 +92,7 @@ namespace Player
         // Visible objects under the active Canvas roots, in hierarchy order, with their depth.
         static IEnumerable<(GameObject go, int depth)> Visible()
         {
-            foreach (var root in Engine.RootObjects.ToList())
+            foreach (var root in Engine.RootObjects)
             {
                 if (root == null || !root.activeInHierarchy || root.GetComponent<Canvas>() == null || Hidden(root))
                     continue;
@@ -115,25 +115,8 @@ namespace Player
                     yield return item;
         }
 
-        // Walks the CanvasGroups on the object and its parents; ignoreParentGroups ends the walk.
-        static bool AnyGroup(GameObject go, Func<CanvasGroup, bool> test)
-        {
-            for (var t = go.transform; t != null; t = t.parent)
-            {
-                bool stop = false;
-                foreach (var group in t.GetComponents<CanvasGroup>())
-                {
-                    if (!group.enabled) continue;
-                    if (test(group)) return true;
-                    stop |= group.ignoreParentGroups;
-                }
-                if (stop) break;
-            }
-            return false;
-        }
-
-        static bool Hidden(GameObject go) => AnyGroup(go, g => g.alpha <= 0f);
-        static bool Blocked(GameObject go) => AnyGroup(go, g => !g.blocksRaycasts);
+        static bool Hidden(GameObject go) => !Selectable.GroupsAllow(go.transform, g => g.alpha > 0f);
+        static bool Blocked(GameObject go) => !Selectable.GroupsAllow(go.transform, g => g.blocksRaycasts);
 
         static string TextOf(GameObject go)
         {

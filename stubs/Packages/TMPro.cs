@@ -45,12 +45,12 @@ namespace TMPro
         // options, or the same value, nothing happens.
         public int value { get => m_Value; set => SetValue(value); }
 
-        private void SetValue(int input, bool sendCallback = true)
+        private void SetValue(int input)
         {
             if (input == m_Value || options.Count == 0) return;
             m_Value = Mathf.Clamp(input, 0, options.Count - 1);
             RefreshShownValue();
-            if (sendCallback) onValueChanged.Invoke(m_Value);
+            onValueChanged.Invoke(m_Value);
         }
 
         protected override void Start() { base.Start(); RefreshShownValue(); }

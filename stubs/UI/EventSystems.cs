@@ -117,9 +117,9 @@ namespace UnityEngine.EventSystems
         // Sends to the first object from root up the parent chain that handles T; returns it or null.
         public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
         {
-            for (var t = root == null ? null : root.transform; t != null; t = t.parent)
-                if (Execute(t.gameObject, eventData, callbackFunction)) return t.gameObject;
-            return null;
+            var handler = GetEventHandler<T>(root);
+            Execute(handler, eventData, callbackFunction);
+            return handler;
         }
 
         public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler

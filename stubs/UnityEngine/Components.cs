@@ -85,12 +85,6 @@ namespace UnityEngine
                 }
                 return controller;
             }
-            set
-            {
-                controller = value;
-                clips = value == null ? new Dictionary<string, float>() : value.animationClips.ToDictionary(c => c.name, c => c.length);
-                builtFrom = clips;
-            }
         }
 
         public void Play(string stateName) => CurrentState = stateName;

@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -38,7 +37,6 @@ namespace StandIn
             coroutines.Clear();
             pendingDestroys.Clear();
             frameCount = 0;
-            Time.timeScale = 1f;
             keysPending.Clear(); keysNow.Clear(); mousePending.Clear(); mouseNow.Clear();
             Random.InitState(0);
             Errors.Clear();
@@ -96,29 +94,14 @@ namespace StandIn
         public static void RunInitializeOnLoadMethods(Assembly game)
         {
             gameAssembly = game;
-            var methods = new List<(int order, MethodInfo m)>();
             foreach (var t in game.GetTypes())
                 foreach (var m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    var a = m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
-                    if (a == null || m.GetParameters().Length != 0) continue;
-                    methods.Add((LoadOrder(a.loadType), m));
+                    if (!m.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute)) || m.GetParameters().Length != 0) continue;
+                    try { m.Invoke(null, null); }
+                    catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
                 }
-            foreach (var (_, m) in methods.OrderBy(p => p.order))
-            {
-                try { m.Invoke(null, null); }
-                catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
-            }
         }
-
-        static int LoadOrder(RuntimeInitializeLoadType t) => t switch
-        {
-            RuntimeInitializeLoadType.SubsystemRegistration => 0,
-            RuntimeInitializeLoadType.AfterAssembliesLoaded => 1,
-            RuntimeInitializeLoadType.BeforeSplashScreen => 2,
-            RuntimeInitializeLoadType.BeforeSceneLoad => 3,
-            _ => 4,
-        };
 
         // Every scene object, depth first from the roots in order.
         internal static List<GameObject> SceneObjects()
@@ -240,10 +223,9 @@ namespace StandIn
         static void DestroyComponent(Component c)
         {
             if (c.destroyed) return;
-            if (c is MonoBehaviour mb) mb.StopAllCoroutines();
             if (c.enabledCalled) { c.enabledCalled = false; Call(c, "OnDisable"); }
             if (c.awoken) Call(c, "OnDestroy");
-            if (c is MonoBehaviour mb2) mb2.StopAllCoroutines();
+            if (c is MonoBehaviour mb) mb.StopAllCoroutines();
             c.destroyed = true;
         }
     }

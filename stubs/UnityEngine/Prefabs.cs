@@ -134,7 +134,7 @@ namespace StandIn
             return null;
         }
 
-        static float[] Numbers(JsonElement v, int min, int max, Type t, Context ctx)
+        static float[] Numbers(JsonElement v, int min, int max, Type t)
         {
             if (v.ValueKind != JsonValueKind.Array) throw new FormatException("expected [numbers] for " + t.Name);
             var a = v.EnumerateArray().Select(e => (float)e.GetDouble()).ToArray();
@@ -149,14 +149,13 @@ namespace StandIn
             if (t == typeof(bool)) return v.GetBoolean();
             if (t.IsEnum) return v.ValueKind == JsonValueKind.String ? Enum.Parse(t, v.GetString()) : Enum.ToObject(t, v.GetInt64());
             if (t.IsPrimitive || t == typeof(decimal)) return System.Convert.ChangeType(v.GetDouble(), t);
-            if (t == typeof(Vector2)) { var a = Numbers(v, 2, 3, t, ctx); return new Vector2(a[0], a[1]); }
-            if (t == typeof(Vector3)) { var a = Numbers(v, 2, 3, t, ctx); return new Vector3(a[0], a[1], a.Length > 2 ? a[2] : 0); }
-            if (t == typeof(Vector4)) { var a = Numbers(v, 2, 4, t, ctx); return new Vector4(a[0], a[1], a.Length > 2 ? a[2] : 0, a.Length > 3 ? a[3] : 0); }
-            if (t == typeof(Color)) { var a = Numbers(v, 3, 4, t, ctx); return new Color(a[0], a[1], a[2], a.Length > 3 ? a[3] : 1); }
-            if (t == typeof(Color32)) { var a = Numbers(v, 3, 4, t, ctx); return (Color32)new Color(a[0] / 255f, a[1] / 255f, a[2] / 255f, a.Length > 3 ? a[3] / 255f : 1); }
-            if (t == typeof(Rect)) { var a = Numbers(v, 4, 4, t, ctx); return new Rect(a[0], a[1], a[2], a[3]); }
-            if (t == typeof(Quaternion)) { var a = Numbers(v, 3, 3, t, ctx); return Quaternion.Euler(a[0], a[1], a[2]); }
-            if (t == typeof(Keyframe) && v.ValueKind == JsonValueKind.Array) { var a = Numbers(v, 2, 4, t, ctx); return a.Length == 4 ? new Keyframe(a[0], a[1], a[2], a[3]) : new Keyframe(a[0], a[1]); }
+            if (t == typeof(Vector2)) { var a = Numbers(v, 2, 3, t); return new Vector2(a[0], a[1]); }
+            if (t == typeof(Vector3)) { var a = Numbers(v, 2, 3, t); return new Vector3(a[0], a[1], a.Length > 2 ? a[2] : 0); }
+            if (t == typeof(Vector4)) { var a = Numbers(v, 2, 4, t); return new Vector4(a[0], a[1], a.Length > 2 ? a[2] : 0, a.Length > 3 ? a[3] : 0); }
+            if (t == typeof(Color)) { var a = Numbers(v, 3, 4, t); return new Color(a[0], a[1], a[2], a.Length > 3 ? a[3] : 1); }
+            if (t == typeof(Rect)) { var a = Numbers(v, 4, 4, t); return new Rect(a[0], a[1], a[2], a[3]); }
+            if (t == typeof(Quaternion)) { var a = Numbers(v, 3, 3, t); return Quaternion.Euler(a[0], a[1], a[2]); }
+            if (t == typeof(Keyframe) && v.ValueKind == JsonValueKind.Array) { var a = Numbers(v, 2, 4, t); return a.Length == 4 ? new Keyframe(a[0], a[1], a[2], a[3]) : new Keyframe(a[0], a[1]); }
             if (t == typeof(AnimationCurve) && v.ValueKind == JsonValueKind.Array)
                 return new AnimationCurve((Keyframe[])Convert(v, typeof(Keyframe[]), null, ctx));
             if (typeof(Object).IsAssignableFrom(t) || (t.IsInterface && v.ValueKind == JsonValueKind.String))
@@ -168,13 +167,13 @@ namespace StandIn
                 for (int i = 0; i < items.Length; i++) arr.SetValue(Convert(items[i], t.GetElementType(), null, ctx), i);
                 return arr;
             }
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            if (Serialization.IsList(t))
             {
                 var list = (IList)Activator.CreateInstance(t);
                 foreach (var e in v.EnumerateArray()) list.Add(Convert(e, t.GetGenericArguments()[0], null, ctx));
                 return list;
             }
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Dictionary<,>))
+            if (Serialization.IsDictionary(t))
             {
                 var dict = (IDictionary)Activator.CreateInstance(t);
                 var args = t.GetGenericArguments();

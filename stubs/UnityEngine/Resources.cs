@@ -182,12 +182,12 @@ namespace UnityEngine
                     }
                     else
                     {
-                        var tex = new Texture2D(1, 1) { name = name };
+                        var tex = new Texture2D(1, 1);
                         asset = tex.LoadImage(File.ReadAllBytes(file)) ? tex : null;
                     }
                     break;
                 default:
-                    asset = new TextAsset(File.ReadAllBytes(file)) { name = name };
+                    asset = new TextAsset(File.ReadAllBytes(file));
                     break;
             }
             if (asset != null) asset.name = name;

@@ -12,7 +12,6 @@ namespace UnityEngine
         public static float deltaTime => Engine.FrameTime;
         public static float unscaledDeltaTime => Engine.FrameTime;
         public static float realtimeSinceStartup => (float)Engine.Now;
-        public static float timeScale { get; set; } = 1f;
     }
 
     // A small xorshift generator; InitState makes the sequence repeat.

@@ -38,8 +38,8 @@ namespace StandIn
             return null;
         }
 
-        static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
-        static bool IsDictionary(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Dictionary<,>);
+        internal static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
+        internal static bool IsDictionary(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Dictionary<,>);
 
         internal static bool IsSerializableClass(Type t) =>
             t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t)
@@ -163,8 +163,7 @@ namespace StandIn
                 rt.m_LocalScale = st.lossyScale;
             }
             if (parent != null) rt.SetParent(parent, worldPositionStays);
-            else Engine.AddRoot(root);
-            if (rt.parentRef == null && !root.isAsset) Engine.AddRoot(root);
+            if (rt.parentRef == null) Engine.AddRoot(root);
             if (root.activeInHierarchy) Lifecycle.Activate(root);
             return map[original];
         }

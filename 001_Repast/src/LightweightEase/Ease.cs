@@ -22,7 +22,7 @@ namespace LightweightEase
 
         public static float CubInOut(float start, float end, float t) => Apply(start, end, t, x => x < 0.5f ? 4f * x * x * x : 1f - 4f * (1f - x) * (1f - x) * (1f - x));
 
-        public static float ExpoOut(float start, float end, float t) => Apply(start, end, t, x => x >= 1f ? 1f : 1f - MathF.Pow(2f, -10f * x));
+        public static float ExpoOut(float start, float end, float t) => Apply(start, end, t, x => 1f - MathF.Pow(2f, -10f * x));
 
         /// <summary>
         /// Overshoots the end by about 10 percent before settling on it.
