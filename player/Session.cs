@@ -89,7 +89,7 @@ namespace Player
 
         // ---- what is visible ----
 
-        // Visible objects under the active Canvas roots, in hierarchy order, with their depth.
+        // Visible objects under the active Canvas roots, siblings in screen order, with their depth.
         static IEnumerable<(GameObject go, int depth)> Visible()
         {
             foreach (var root in Engine.RootObjects)
@@ -110,7 +110,8 @@ namespace Player
             var children = new List<Transform>();
             for (int i = 0; i < t.childCount; i++)
                 children.Add(t.GetChild(i));
-            foreach (var child in children)
+            // Siblings in the order they stand on screen: top to bottom (y grows upwards), then left to right.
+            foreach (var child in children.OrderByDescending(c => Math.Round(c.position.y)).ThenBy(c => Math.Round(c.position.x)))
                 foreach (var item in Walk(child, depth + 1))
                     yield return item;
         }

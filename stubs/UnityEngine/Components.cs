@@ -59,11 +59,14 @@ namespace UnityEngine
         public AnimationClip[] animationClips => clips;
     }
 
-    // Play records the state; no property animation runs.
+    // Play records the state and puts in or out of view the children that the prefab names for it,
+    // as its Unity clip would; no property animation runs.
     public sealed class Animator : Behaviour
     {
         // Clip name -> length in seconds, as the prefab lists them: {"clips": {"Open": 0.25}}.
         public Dictionary<string, float> clips = new Dictionary<string, float>();
+        // State name -> child path -> in view, as the prefab lists them: {"views": {"Open": {"Panel": true}}}.
+        public Dictionary<string, Dictionary<string, bool>> views = new Dictionary<string, Dictionary<string, bool>>();
 
         RuntimeAnimatorController controller;
         Dictionary<string, float> builtFrom;
@@ -87,7 +90,13 @@ namespace UnityEngine
             }
         }
 
-        public void Play(string stateName) => CurrentState = stateName;
+        public void Play(string stateName)
+        {
+            CurrentState = stateName;
+            if (views.TryGetValue(stateName, out var view))
+                foreach (var child in view)
+                    transform.Find(child.Key)?.gameObject.SetActive(child.Value);
+        }
     }
 
     public sealed class Shader : Object

@@ -151,6 +151,7 @@ namespace Repast.Tests
             string[] before = Included;
             Run($"drag \"{before[2]}\" \"{before[0]}\"");
             Assert.Equal(new[] { before[2], before[0], before[1] }, Included);
+            Assert.Equal(Included, Window().Split('\n').Where(l => l.Contains("Body:")).Select(l => l.Split('"')[1]));
             Run($"drag \"{before[1]}\" Finish");
             Assert.Equal(new[] { before[2], before[0], before[1] }, Included);
             AssertNoErrors();

@@ -46,7 +46,7 @@ namespace Repast.Tests
             AssertNoErrors();
         }
 
-        /// <summary>Job 2: one list button per scenario; details with one tag per flag replace the previous ones; the animator follows list/details.</summary>
+        /// <summary>Job 2: one list button per scenario; details with one tag per flag replace the previous ones; the animator and what shows follow list/details.</summary>
         [Fact]
         public void BrowseScenarios()
         {
@@ -56,8 +56,15 @@ namespace Repast.Tests
             Assert.Equal(ScenarioController.Instance.scenarioDatas.Count, Object.FindObjectsOfType<ScenarioListButton>().Length);
             var vikings = Scenario("Scenario1_Vikings");
             var jul = Scenario("Scenario2_Jul");
-            Assert.Contains("{state: TransitionAnimation_toDetails}", Run("click Vikings in Denmark", "show"));
-            Assert.Contains("{state: TransitionAnimation_toList}", Run("click BackToList", "show"));
+            Assert.DoesNotContain("Start [button]", list);
+            string picked = Run("click Vikings in Denmark", "show");
+            Assert.Contains("{state: TransitionAnimation_toDetails}", picked);
+            Assert.Contains($"Name: \"{L.GetLocalizedString(vikings.name)}\"", picked);
+            Assert.Contains("Start [button]", picked);
+            string back = Run("click BackToList", "show");
+            Assert.Contains("{state: TransitionAnimation_toList}", back);
+            Assert.DoesNotContain("Name: ", back);
+            Assert.StartsWith("cannot click Start", Run("click Start"));
             string details = Run("click The Christmas nisse", "show");
             Assert.Contains("{state: TransitionAnimation_toDetails}", details);
             Assert.Contains($"Name: \"{L.GetLocalizedString(jul.name)}\"", details);
