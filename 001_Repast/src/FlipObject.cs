@@ -28,8 +28,8 @@ public class FlipObject : MonoBehaviour
         Flipped = !Flipped;
 
         // This cancels a flip in progress, including the animations it started on this object. The
-        // instant branch resets scale and rotation because an interrupted flip can leave them
-        // midway.
+        // instant branch resets scale, rotation and the button's colour because an interrupted flip
+        // can leave them midway.
         StopAllCoroutines();
         if (animate)
             StartCoroutine(FlipAnimation());
@@ -37,6 +37,7 @@ public class FlipObject : MonoBehaviour
         {
             transform.localScale = Vector3.one;
             transform.rotation = Quaternion.identity;
+            buttonGraphic.color = Color.white;
             back.SetActive(Flipped);
             front.SetActive(!Flipped);
         }

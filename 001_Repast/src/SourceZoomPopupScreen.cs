@@ -27,6 +27,8 @@ public class SourceZoomPopupScreen : MonoBehaviour
 
     public void OpenPopup()
     {
+        // Stops a running close so it cannot shrink and deactivate the reopened popup.
+        StopAllCoroutines();
         StartCoroutine(OpenAnimation());
         // Visuals are activated in the same frame the open coroutine runs its first step, so the
         // zero scale is already applied before anything is drawn.

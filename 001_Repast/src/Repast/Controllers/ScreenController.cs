@@ -43,7 +43,8 @@ namespace Repast.Controllers
 			foreach(var screen in screens)
 			{
 				InitScreen(screen, screen.gameObject.name);
-				// Every found screen starts hidden, without animation.
+				// Every found screen is shown at once, without animation: the first scene holds the
+				// start screen, which nothing else shows.
 				screen.Show(false);
 			}
 		}

@@ -151,7 +151,7 @@ namespace Repast.UI {
         }
 
         IEnumerator FadePolygonColor(Polygon polygon, float animationTime, Color targetColor) {
-            Color startColor = buttonBackground.ShapeProperties.FillColor;
+            Color startColor = polygon.ShapeProperties.FillColor;
             float t = 0f;
             while (t < 1f) {
                 polygon.ShapeProperties.FillColor = Color.Lerp(startColor, targetColor, LightweightEase.Ease.QuadOut(0f, 1f, t));

@@ -70,6 +70,7 @@ namespace Repast.UI
             else
             {
                 SetFill(NormalizedValue);
+                changeText.gameObject.SetActive(false);
             }
         }
 

@@ -148,6 +148,8 @@ namespace Repast.UI
 
             // New tiles always start in the included list, never in the primary list.
             includedInformationTiles.AddItem(infoTile.transform as RectTransform);
+            // A hidden new tile locks reordering as a filter change would.
+            OnFiltersChanged();
         }
 
         /// <summary>

@@ -131,14 +131,12 @@ namespace Repast.UI
             this.StopAllCoroutines();
         }
 
-        /// <summary>
-        /// onScenarioStarted stays subscribed after destruction, unlike the other two events.
-        /// </summary>
         private void OnDestroy()
         {
             if(ScenarioController.Instance != null)
             {
                 ScenarioController.Instance.onScoreUpdated -= OnScoreUpdated;
+                ScenarioController.Instance.onScenarioStarted -= OnScenarioStarted;
                 ScenarioController.Instance.onScenarioEnded -= OnScenarioEnded;
             }
         }

@@ -144,7 +144,9 @@ namespace Repast.Utilities
             var layout = new HorizontalLayout(10f);
 
             var polaroidLayout = new VerticalLayout(-25f);
-            var sourceImage = iTextSharp.text.Image.GetInstance(CreateSourcePolaroid(source.sprite.texture).EncodeToPNG());
+            var sourcePolaroid = CreateSourcePolaroid(source.sprite.texture);
+            var sourceImage = iTextSharp.text.Image.GetInstance(sourcePolaroid.EncodeToPNG());
+            UnityEngine.Object.Destroy(sourcePolaroid);
             var sourceType = new Paragraph(LocalizedEnums.Get(source.type), smallBodyFont){Alignment = 1};
             polaroidLayout.AddElement(sourceImage);
             polaroidLayout.AddElement(sourceType);

@@ -59,10 +59,10 @@ namespace Repast.Utilities
             int totalInfoProcessed = ScenarioController.Instance.scenarioProgress.GetNumberOfProcessedInformation();
             int maxPossibleScore = GetMaxScore();
 
-            // If the scenario has no information, or nothing has been processed and no sources
-            // exist, these divisions are by zero and give NaN or infinity.
-            float utilizationPercent = (float)totalInfoProcessed / (float)totalProcessableInfo;
-            float scorePercent = (float)finalScore / (float)maxPossibleScore;
+            // With no information in the scenario, or no sources rated and nothing processed, the
+            // share counts as zero.
+            float utilizationPercent = totalProcessableInfo == 0 ? 0f : (float)totalInfoProcessed / (float)totalProcessableInfo;
+            float scorePercent = maxPossibleScore == 0 ? 0f : (float)finalScore / (float)maxPossibleScore;
 
             float utilizationWeight = 0.3f; // 30% factored grade
             float knowledgeWeight = 0.7f; // 70% factored grade
