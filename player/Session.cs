@@ -249,7 +249,7 @@ namespace Player
             ExecuteEvents.Execute(drag, data, ExecuteEvents.initializePotentialDrag);
             ExecuteEvents.Execute(drag, data, ExecuteEvents.beginDragHandler);
             data.dragging = true;
-            Vector2 from = data.position, to = (Vector2)target.transform.position;
+            Vector2 from = data.position, to = target.transform.position;
             const int steps = 6;
             for (int i = 1; i <= steps; i++)
             {

@@ -72,7 +72,7 @@ namespace UnityEngine.UI
             Vector2 offset = ClampOffset();
             Vector3 pos = m_Content.localPosition;
             m_Content.localPosition = new Vector3(pos.x + (m_Horizontal ? offset.x : 0f), pos.y + (m_Vertical ? offset.y : 0f), pos.z);
-            if ((Vector3)m_Content.localPosition != old) onValueChanged.Invoke(Vector2.zero);
+            if (m_Content.localPosition != old) onValueChanged.Invoke(Vector2.zero);
         }
 
         // How far the content must move to cover the viewport; content smaller than the viewport

@@ -1,4 +1,4 @@
-// Stand-in for Unity's prefab assets: reads the port's prefab .json files (see DESIGN "Prefabs") into GameObject trees, written for this port.
+// Stand-in for Unity's prefab assets: reads the port's prefab .json files into GameObject trees, written for this port.
 using System;
 using System.Collections;
 using System.Collections.Generic;

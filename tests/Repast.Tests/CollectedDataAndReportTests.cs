@@ -48,7 +48,7 @@ namespace Repast.Tests
             Run("click OpenCollectedData");
         }
 
-        /// <summary>Job 8: score text follows play; the arc shrinks, flashes under 10 %; at 0 s the source screen closes, EndGameTime shows.</summary>
+        /// <summary>Score text follows play; the arc shrinks, flashes under 10 %; at 0 s the source screen closes, EndGameTime shows.</summary>
         [Fact]
         public void TimeAndScore()
         {
@@ -63,13 +63,12 @@ namespace Repast.Tests
             Assert.InRange(arc.ArcProperties.Length, 0.01f, 0.1f);
             Assert.True(length > 0.9f && arc.ShapeProperties.FillColor != color);
             Run("wait 40");
-            string shown = Show();
-            Assert.Contains("Time is up!", shown);
+            Assert.Contains("Time is up!", Show());
             Assert.True(ScreenController.Instance.GetScreen<SourceInvestigationScreen>().Hidden);
             AssertNoErrors();
         }
 
-        /// <summary>Job 9: one tile per relevant note, new until closed; a drag into the primary list makes a primary clue.</summary>
+        /// <summary>One tile per relevant note, new until closed; a drag into the primary list makes a primary clue.</summary>
         [Fact]
         public void SortCollectedData()
         {
@@ -86,7 +85,7 @@ namespace Repast.Tests
             AssertNoErrors();
         }
 
-        /// <summary>Job 10: Finish shows rank, evaluation, the primary clues' abstract; after Exit a new scenario starts clean.</summary>
+        /// <summary>Finish shows rank, evaluation, the primary clues' abstract; after Exit a new scenario starts clean.</summary>
         [Fact]
         public void FinishAndSummary()
         {
@@ -106,7 +105,7 @@ namespace Repast.Tests
             AssertNoErrors();
         }
 
-        /// <summary>Job 11, issue 4: with the 64x48 pictures the report exports to Output.pdf and its popup shows.</summary>
+        /// <summary>With the 64x48 pictures the report exports to Output.pdf and its popup shows.</summary>
         [Fact]
         public void ExportReport()
         {
@@ -118,7 +117,7 @@ namespace Repast.Tests
             AssertNoErrors();
         }
 
-        /// <summary>Job 12: AllSourcesPDF.pdf is the shipped PDF, and the popup shows.</summary>
+        /// <summary>AllSourcesPDF.pdf is the shipped PDF, and the popup shows.</summary>
         [Fact]
         public void ExportAllSources()
         {

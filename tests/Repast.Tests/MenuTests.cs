@@ -17,7 +17,7 @@ namespace Repast.Tests
         static ScenarioData Scenario(string id) => ScenarioController.Instance.scenarioDatas.First(s => s.gameObject.name == id);
         static string[] Tags(ScenarioData s) => Enum.GetValues(typeof(ScenarioTag)).Cast<ScenarioTag>().Where(t => s.tags.HasFlag(t)).Select(LocalizedEnums.Get).ToArray();
 
-        /// <summary>Job 1: version shown; the dropdown switches language both ways; texts set afterwards follow it, prefab labels stay.</summary>
+        /// <summary>Version shown; the dropdown switches language both ways; texts set afterwards follow it, prefab labels stay.</summary>
         [Fact]
         public void ChooseLanguage()
         {
@@ -46,7 +46,7 @@ namespace Repast.Tests
             AssertNoErrors();
         }
 
-        /// <summary>Job 2: one list button per scenario; details with one tag per flag replace the previous ones; the animator and what shows follow list/details.</summary>
+        /// <summary>One list button per scenario; details with one tag per flag replace the previous ones; the animator and what shows follow list/details.</summary>
         [Fact]
         public void BrowseScenarios()
         {
@@ -74,7 +74,7 @@ namespace Repast.Tests
             AssertNoErrors();
         }
 
-        /// <summary>Job 3: map reveals the unlocked sources one after another; top bar shows question, 0 and the countdown; collected data closed; top-bar tutorial on.</summary>
+        /// <summary>Map reveals the unlocked sources one after another; top bar shows question, 0 and the countdown; collected data closed; top-bar tutorial on.</summary>
         [Fact]
         public void StartScenarioShowsMapAndTopBar()
         {

@@ -28,7 +28,7 @@ namespace Repast.Tests
             return Text(NewNote().Information.infoKey);
         }
 
-        // Job 5: intro popup, Back, exact rating scores 20 (effect, analytics), a click goes on via the intro.
+        // Intro popup, Back, exact rating scores 20 (effect, analytics), a click goes on via the intro.
         [Fact]
         public void RateCredibility()
         {
@@ -44,7 +44,7 @@ namespace Repast.Tests
             AssertNoErrors();
         }
 
-        // Job 6: one unseen note per research, relevant +10 x score, gauge, Completed, Leave reports and unlocks.
+        // One unseen note per research, relevant +10 x score, gauge, Completed, Leave reports and unlocks.
         [Fact]
         public void InvestigateSource()
         {
@@ -70,7 +70,7 @@ namespace Repast.Tests
             AssertNoErrors();
         }
 
-        // Job 7: the back shows description, fact and estimate; zoom opens and closes.
+        // The back shows description, fact and estimate; zoom opens and closes.
         [Fact]
         public void LookAtPicture()
         {
@@ -156,7 +156,7 @@ namespace Repast.Tests
             AssertNoErrors();
         }
 
-        // Issue 4: a child is locked until its parent is left, then unlocked once and revealed; the message only when something unlocked.
+        // A child is locked until its parent is left, then unlocked once and revealed; the message only when something unlocked.
         [Fact]
         public void ChildSourceUnlocksOnLeave()
         {

@@ -19,7 +19,7 @@ namespace Repast.Tests
         static string Text(string key) => LocalizationSystem.Localization.Instance.GetLocalizedString(key);
         static Popup OnePopup() => Object.FindObjectsOfType<Popup>().Single();
 
-        /// <summary>Job 4: A on the start screen; the top bar's hints step on with OK and close after the last; Help on the map replays them.</summary>
+        /// <summary>Key A on the start screen; the top bar's hints step on with OK and close after the last; Help on the map replays them.</summary>
         [Fact]
         public void TutorialOverlay()
         {
@@ -65,7 +65,7 @@ namespace Repast.Tests
             AssertNoErrors();
         }
 
-        /// <summary>Job 13: custom content replaces headline and body, gets a layout size, one button per entry runs its own action and closes the popup.</summary>
+        /// <summary>Custom content replaces headline and body, gets a layout size, one button per entry runs its own action and closes the popup.</summary>
         [Fact]
         public void CustomContentPopup()
         {
