@@ -20,7 +20,7 @@ public class RearrangeableLayoutGroup : MonoBehaviour
 
     public Action<GameObject> onItemAdded;
     public Action<GameObject> onItemRemoved;
-    public Action<GameObject, RearrangeableLayoutGroup> onItemTransfered;
+    public Action<GameObject, RearrangeableLayoutGroup> onItemTransferred;
     public Action<GameObject, int> onItemMoved;
 
     public bool lockEditing = false;
@@ -90,20 +90,20 @@ public class RearrangeableLayoutGroup : MonoBehaviour
         item.transform.SetParent(contentParent, false);
 
         GameObject itemLayoutGameObject = new GameObject(item.name + "_Layout");
-        RectTransform itemLayoutTransfrom = itemLayoutGameObject.AddComponent<RectTransform>();
-        itemLayoutTransfrom.SetParent(transform, false);
+        RectTransform itemLayoutTransform = itemLayoutGameObject.AddComponent<RectTransform>();
+        itemLayoutTransform.SetParent(transform, false);
 
-        RearrangeableLayoutGroup_Item reaarangableItem = item.gameObject.AddComponent<RearrangeableLayoutGroup_Item>();
-        reaarangableItem.Setup(itemLayoutTransfrom, this);
-        reaarangableItem.SetupLayoutAndSizes();
+        RearrangeableLayoutGroup_Item rearrangeableItem = item.gameObject.AddComponent<RearrangeableLayoutGroup_Item>();
+        rearrangeableItem.Setup(itemLayoutTransform, this);
+        rearrangeableItem.SetupLayoutAndSizes();
 
         // Existing items jump into place without animation. The new item already snapped itself in
         // SetupLayoutAndSizes.
         SnapAllElementsToPosition(false);
-        items.Add(reaarangableItem);
+        items.Add(rearrangeableItem);
 
-        onItemAdded?.Invoke(reaarangableItem.gameObject);
-        return reaarangableItem;
+        onItemAdded?.Invoke(rearrangeableItem.gameObject);
+        return rearrangeableItem;
     }
 
     public void Transfer(RearrangeableLayoutGroup_Item item)
@@ -121,7 +121,7 @@ public class RearrangeableLayoutGroup : MonoBehaviour
         item.transform.SetParent(contentParent, true);
         item.SetupLayoutAndSizes();
 
-        onItemTransfered?.Invoke(item.gameObject, this);
+        onItemTransferred?.Invoke(item.gameObject, this);
 
         SnapAllElementsToPosition();
     }

@@ -149,19 +149,19 @@ public class RearrangeableLayoutGroup_Item : MonoBehaviour, IDragHandler, IBegin
             // This is 0 at the viewport's bottom edge and 1 at its top. In the outer 10%, the
             // content scrolls at up to 500 units/s. For example, at 0.05 the content rises 250
             // units/s.
-            float topDistance = Mathf.Clamp01(viewport.transform.InverseTransformPoint(transform.position).y / viewport.rect.height + viewport.pivot.y);
+            float heightInViewport = Mathf.Clamp01(viewport.transform.InverseTransformPoint(transform.position).y / viewport.rect.height + viewport.pivot.y);
 
-            if (topDistance < 0.1f)
+            if (heightInViewport < 0.1f)
             {
-                float time = Mathf.Lerp(-500, 0, Mathf.Clamp01(topDistance / 0.1f));
-                rearrangeableList.scrollRect.content.transform.localPosition -= new Vector3(0f, time * Time.deltaTime);
+                float scrollSpeed = Mathf.Lerp(-500, 0, Mathf.Clamp01(heightInViewport / 0.1f));
+                rearrangeableList.scrollRect.content.transform.localPosition -= new Vector3(0f, scrollSpeed * Time.deltaTime);
                 return;
             }
 
-            if (topDistance > 0.9f)
+            if (heightInViewport > 0.9f)
             {
-                float time = Mathf.Lerp(500, 0, Mathf.Clamp01((1f - topDistance) / 0.1f));
-                rearrangeableList.scrollRect.content.transform.localPosition -= new Vector3(0f, time * Time.deltaTime);
+                float scrollSpeed = Mathf.Lerp(500, 0, Mathf.Clamp01((1f - heightInViewport) / 0.1f));
+                rearrangeableList.scrollRect.content.transform.localPosition -= new Vector3(0f, scrollSpeed * Time.deltaTime);
             }
         }
     }

@@ -92,7 +92,7 @@ namespace Repast.Tests
 
             p.AddIgnoredInformation(a1);
             Assert.Equal(new[] { r2, r1 }, p.RelevantInformation);
-            Assert.Equal((1, 2), (p.GetUnaquiredInformationData(rune).Count, p.GetUnaquiredInformationData(arch).Count));
+            Assert.Equal((1, 2), (p.GetUnacquiredInformationData(rune).Count, p.GetUnacquiredInformationData(arch).Count));
             Assert.Equal((true, false), (p.HasCollectedAnyInformationFromSource(arch), p.HasCollectedAnyInformationFromSource(saga)));
             p.AddRelevantInformation(a1);
             Assert.Equal((0, 3, 4, 1), (p.GetIgnoredInformationData().Count, p.GetNumberOfProcessedInformation(), gathered, ignored));
@@ -103,7 +103,7 @@ namespace Repast.Tests
             p.UnlockBackgroundInformation(rune, rune.backgroundInformations[1]);
             p.UnlockBackgroundInformation(rune, rune.backgroundInformations[1]);
             Assert.Single(p.GetUnlockedBackgroundInformation(rune));
-            Assert.Throws<KeyNotFoundException>(() => p.GetUnaquiredInformationData(Scenario("Jul_Name").sources[0]));
+            Assert.Throws<KeyNotFoundException>(() => p.GetUnacquiredInformationData(Scenario("Jul_Name").sources[0]));
         }
 
         /// <summary>Depth/width scores and their three bands; rank from score and use, a negative score as 0.</summary>

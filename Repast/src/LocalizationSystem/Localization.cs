@@ -137,10 +137,10 @@ namespace LocalizationSystem
         {
             // Resources.Load returns null when no "Localization" asset exists, and reading text
             // then throws.
-            var csv = Resources.Load<TextAsset>("Localization").text;
+            var xmlText = Resources.Load<TextAsset>("Localization").text;
             localizedStrings = new Dictionary<string, Dictionary<string, string>>();
             var settings = new XmlReaderSettings();
-            XmlReader reader = XmlReader.Create(new StringReader(csv), settings);
+            XmlReader reader = XmlReader.Create(new StringReader(xmlText), settings);
             XmlDocument xmlDocument = new XmlDocument { PreserveWhitespace = false };
             xmlDocument.Load(reader);
             // Each child is cast to XmlElement, so a comment or text node at any level throws
@@ -150,12 +150,12 @@ namespace LocalizationSystem
                 foreach (XmlElement stringItem in item)
                 {
                     var key = stringItem.LocalName;
-                    foreach (XmlElement XMLLanguage in stringItem)
+                    foreach (XmlElement languageElement in stringItem)
                     {
-                        var language = XMLLanguage.LocalName;
+                        var language = languageElement.LocalName;
                         // InnerXml keeps entities encoded, so decoding runs last and a decoded
                         // character is never read as an escape.
-                        var text = DecodeHtml(FixInnerXml(XMLLanguage.InnerXml));
+                        var text = DecodeHtml(FixInnerXml(languageElement.InnerXml));
                         if (!localizedStrings.ContainsKey(language))
                         {
                             localizedStrings.Add(language, new Dictionary<string, string>());
@@ -192,9 +192,9 @@ namespace LocalizationSystem
 
             // Trims every line and rejoins with "\n", so "  Hello\n   World  " becomes
             // "Hello\nWorld".
-            foreach (var input2 in newInput.Split(Environment.NewLine.ToCharArray()))
+            foreach (var line in newInput.Split(Environment.NewLine.ToCharArray()))
             {
-                newOutput += input2.Trim() + "\n";
+                newOutput += line.Trim() + "\n";
             }
 
             return newOutput.Trim();

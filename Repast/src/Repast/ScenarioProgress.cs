@@ -28,8 +28,8 @@ namespace Repast
         public IReadOnlyCollection<InformationData> RelevantInformation { get { return relevantInformation;}} 
         private List<InformationData> ignoredInformation = new List<InformationData>();
         private Dictionary<SourceData, List<BackgroundInformationData>> unlockedBackgroundInformations = new Dictionary<SourceData, List<BackgroundInformationData>>();
-        private Dictionary<SourceData, List<InformationData>> unaquiredInformation = new Dictionary<SourceData, List<InformationData>>();
-        private Dictionary<SourceData, List<BackgroundInformationData>> unaquiredBackgroundInformation = new Dictionary<SourceData, List<BackgroundInformationData>>();
+        private Dictionary<SourceData, List<InformationData>> unacquiredInformation = new Dictionary<SourceData, List<InformationData>>();
+        private Dictionary<SourceData, List<BackgroundInformationData>> unacquiredBackgroundInformation = new Dictionary<SourceData, List<BackgroundInformationData>>();
         /// <summary>
         /// The PDF front page builds its abstract from this list, not from RelevantInformation.
         /// </summary>
@@ -43,17 +43,17 @@ namespace Repast
         {
             foreach(var source in scenarioData.sources)
             {
-                unaquiredInformation.Add(source, new List<InformationData>());
-                unaquiredBackgroundInformation.Add(source, new List<BackgroundInformationData>());
+                unacquiredInformation.Add(source, new List<InformationData>());
+                unacquiredBackgroundInformation.Add(source, new List<BackgroundInformationData>());
                 unlockedBackgroundInformations.Add(source, new List<BackgroundInformationData>());
                 foreach(var info in source.informations)
                 {
-                    unaquiredInformation[source].Add(info);
+                    unacquiredInformation[source].Add(info);
                 }
 
                 foreach(var info in source.backgroundInformations)
                 {
-                    unaquiredBackgroundInformation[source].Add(info);
+                    unacquiredBackgroundInformation[source].Add(info);
                 }
             }
 
@@ -78,7 +78,7 @@ namespace Repast
         {
             // Remove does nothing when the entry was already taken, so unlocking twice leaves no
             // duplicate.
-            unaquiredBackgroundInformation[source].Remove(backgroundInformation);
+            unacquiredBackgroundInformation[source].Remove(backgroundInformation);
             if(!unlockedBackgroundInformations[source].Contains(backgroundInformation))
             {
                 unlockedBackgroundInformations[source].Add(backgroundInformation);
@@ -96,9 +96,9 @@ namespace Repast
         /// </summary>
         public void AddRelevantInformation(InformationData information)
         {
-            if(unaquiredInformation[information.source].Contains(information))
+            if(unacquiredInformation[information.source].Contains(information))
             {
-                unaquiredInformation[information.source].Remove(information);
+                unacquiredInformation[information.source].Remove(information);
             }
             else if(ignoredInformation.Contains(information))
             {
@@ -106,7 +106,7 @@ namespace Repast
             }
             else
             {
-                Debug.LogWarning("Adding information to relevant that does not exsist in unaquiredInformation or ignoredInformation. This should not happen");
+                Debug.LogWarning("Adding information to relevant that does not exist in unacquiredInformation or ignoredInformation. This should not happen");
             }
 
             relevantInformation.Add(information);
@@ -131,9 +131,9 @@ namespace Repast
         /// </summary>
         public void AddIgnoredInformation(InformationData information)
         {
-            if(unaquiredInformation[information.source].Contains(information))
+            if(unacquiredInformation[information.source].Contains(information))
             {
-                unaquiredInformation[information.source].Remove(information);
+                unacquiredInformation[information.source].Remove(information);
             }
             else if(relevantInformation.Contains(information))
             {
@@ -141,16 +141,16 @@ namespace Repast
             }
             else
             {
-                Debug.LogWarning("Adding information to ignored that does not exsist in unaquiredInformation or relevantInformation. This should not happen");
+                Debug.LogWarning("Adding information to ignored that does not exist in unacquiredInformation or relevantInformation. This should not happen");
             }
 
             ignoredInformation.Add(information);
             onInformationIgnored?.Invoke(information);
         }
 
-        public IReadOnlyCollection<InformationData> GetUnaquiredInformationData(SourceData sourceData)
+        public IReadOnlyCollection<InformationData> GetUnacquiredInformationData(SourceData sourceData)
         {
-            return unaquiredInformation[sourceData];
+            return unacquiredInformation[sourceData];
         }
 
         /// <summary>

@@ -64,7 +64,7 @@ namespace Repast.Controllers
                 {
                     // A source with no informations divides zero by zero and yields NaN.
                     float totalInfo = source.informations.Count();
-                    depthScore += (totalInfo - scenarioProgress.GetUnaquiredInformationData(source).Count) / totalInfo;
+                    depthScore += (totalInfo - scenarioProgress.GetUnacquiredInformationData(source).Count) / totalInfo;
                 }
                 return depthScore / relevantSources.Count;
             }
@@ -77,7 +77,7 @@ namespace Repast.Controllers
         {
             get
             {
-                return (float)scenarioProgress.GetAllSourcesIncludedInAnswer().Count / (float)SelectedScenario.sources.Count;
+                return (float)scenarioProgress.GetAllSourcesIncludedInAnswer().Count / SelectedScenario.sources.Count;
             }
         }
 

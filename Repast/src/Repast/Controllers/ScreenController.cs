@@ -73,10 +73,10 @@ namespace Repast.Controllers
 		{
 			// Takes the first matching prefab in "Screens"; if none exists, Instantiate receives
 			// null and throws.
-			var screenData = Resources.LoadAll<T>("Screens").FirstOrDefault();
-			var screen = GameObject.Instantiate(screenData).GetComponent<ScreenBase>();
+			var screenPrefab = Resources.LoadAll<T>("Screens").FirstOrDefault();
+			var screen = GameObject.Instantiate(screenPrefab).GetComponent<ScreenBase>();
 
-			InitScreen(screen, screenData.name);
+			InitScreen(screen, screenPrefab.name);
 
 			return screen as T;
 		}

@@ -37,23 +37,23 @@ namespace Repast.Data
             float maxX = float.MinValue;
             float minY = float.MaxValue;
             float maxY = float.MinValue;
-            foreach (SourceData so in sources)
+            foreach (SourceData source in sources)
             {
-                if (so.transform.localPosition.x < minX)
+                if (source.transform.localPosition.x < minX)
                 {
-                    minX = so.transform.localPosition.x;
+                    minX = source.transform.localPosition.x;
                 }
-                if (so.transform.localPosition.y < minY)
+                if (source.transform.localPosition.y < minY)
                 {
-                    minY = so.transform.localPosition.y;
+                    minY = source.transform.localPosition.y;
                 }
-                if(so.transform.localPosition.x > maxX)
+                if(source.transform.localPosition.x > maxX)
                 {
-                    maxX = so.transform.localPosition.x;
+                    maxX = source.transform.localPosition.x;
                 }
-                if(so.transform.localPosition.y > maxY)
+                if(source.transform.localPosition.y > maxY)
                 {
-                    maxY = so.transform.localPosition.y;
+                    maxY = source.transform.localPosition.y;
                 }
             }
             return new Rect(minX, minY, maxX - minX, maxY - minY);

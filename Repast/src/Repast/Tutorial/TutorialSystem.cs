@@ -164,13 +164,13 @@ namespace Repast.Tutorial
 
             Vector2 localPoint = (Vector2)transform.InverseTransformPoint(hint.target.position) + hint.offset;
 
-            float x = myRect.sizeDelta.x / 2f;
-            float y = myRect.sizeDelta.y / 2f;
+            float halfWidth = myRect.sizeDelta.x / 2f;
+            float halfHeight = myRect.sizeDelta.y / 2f;
 
             return new Vector2
             (
-                Mathf.Clamp(localPoint.x, -x, x),
-                Mathf.Clamp(localPoint.y, -y, y)
+                Mathf.Clamp(localPoint.x, -halfWidth, halfWidth),
+                Mathf.Clamp(localPoint.y, -halfHeight, halfHeight)
             );
         }
 
@@ -203,10 +203,10 @@ namespace Repast.Tutorial
 
             SetHintPositionAndSize(localPosition + hint.textOffset, hint.holeSize);
 
-            CanvasGroup canvasGroup = GetCanvasGroupFromPosition(localPosition, hint.textPosition);
-            canvasGroup.blocksRaycasts = true;
+            CanvasGroup textCanvasGroup = GetCanvasGroupFromPosition(localPosition, hint.textPosition);
+            textCanvasGroup.blocksRaycasts = true;
 
-            StartCoroutine(CommonAnimations.AnimateCanvasGroupAlpha(canvasGroup, 1, Ease.SinInOut, 0.5f));
+            StartCoroutine(CommonAnimations.AnimateCanvasGroupAlpha(textCanvasGroup, 1, Ease.SinInOut, 0.5f));
         }
 
         /// <summary>

@@ -32,8 +32,8 @@ namespace Repast.UI {
         }
 
         private void OnShow() {
-            // Switch-off must be allowed or SetAllTogglesOff cannot clear the group; it is
-            // disabled again once a choice is made.
+            // Switch-off must be allowed or the group cannot stay cleared after SetAllTogglesOff;
+            // it is disabled again once a choice is made.
             toggleGroup.allowSwitchOff = true;
             toggleGroup.SetAllTogglesOff();
             

@@ -19,8 +19,8 @@ namespace Repast.UI
         public InformationData Information { get; private set; }
 
         /// <summary>
-        /// Must run before the note is shown. The source and its sprite must not be null, since
-        /// they are read without checks.
+        /// Must run before the note is shown. The source must not be null, since it is read
+        /// without checks.
         /// </summary>
         public void Setup(InformationData information)
         {

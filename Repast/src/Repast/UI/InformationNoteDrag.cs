@@ -71,18 +71,18 @@ namespace Repast.UI
         {
             // Measured in each spot's local space, so the spot's scale affects how far the drop
             // radius reaches.
-            var relevantDistance = relevantDataSpot.InverseTransformPoint(transform.position);
-            var ignoreDistance = ignoreDataSpot.InverseTransformPoint(transform.position);
+            var relevantOffset = relevantDataSpot.InverseTransformPoint(transform.position);
+            var ignoreOffset = ignoreDataSpot.InverseTransformPoint(transform.position);
 
             
             // Relevant is checked first, so a drop within range of both spots always counts as
             // relevant.
-            if (relevantDistance.magnitude < dropDistance)
+            if (relevantOffset.magnitude < dropDistance)
             {
                 PlaceInRelevant();
                 return;
             }
-            else if (ignoreDistance.magnitude < dropDistance)
+            else if (ignoreOffset.magnitude < dropDistance)
             {
                 PlaceInIgnore();
                 return;

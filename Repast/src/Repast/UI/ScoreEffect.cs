@@ -41,26 +41,26 @@ namespace Repast.UI {
             ScoreEffect scoreEffect = Instantiate(Resources.Load<ScoreEffect>("UI/ScoreEffect"), parent, false);
             scoreEffect.moveAmount = moveAmount;
 
-            // The world position is set after parenting, so the badge sits on the toggle whatever
-            // the parent's transform.
+            // The world position is set after parenting, so the badge sits at worldPosition
+            // whatever the parent's transform.
             scoreEffect.transform.position = worldPosition;
 
             scoreEffect.Animate();
 
-            Sprite newIndicatorImage;
+            Sprite newIndicatorSprite;
             // The sprite follows the sign: a positive score is good, zero is neutral, a negative
             // score is bad.
             if (amount > 0) {
-                newIndicatorImage = scoreEffect.spriteIndicatorGood;
+                newIndicatorSprite = scoreEffect.spriteIndicatorGood;
             }
             else if (amount == 0) {
-                newIndicatorImage = scoreEffect.spriteIndicatorNeutral;
+                newIndicatorSprite = scoreEffect.spriteIndicatorNeutral;
             }
             else {
-                newIndicatorImage = scoreEffect.spriteIndicatorBad;
+                newIndicatorSprite = scoreEffect.spriteIndicatorBad;
             }
 
-            scoreEffect.scoreIndicatorImage.sprite = newIndicatorImage;
+            scoreEffect.scoreIndicatorImage.sprite = newIndicatorSprite;
 
             scoreEffect.label.text = amount.ToString();
 

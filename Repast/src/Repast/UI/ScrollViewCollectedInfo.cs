@@ -30,9 +30,9 @@ namespace Repast.UI
             ScenarioController.Instance.onScenarioEnded += Cleanup;
 
             includedInformationTiles.onItemMoved += IncludedItemMoved;
-            includedInformationTiles.onItemTransfered += RemoveFromPrimary;
+            includedInformationTiles.onItemTransferred += RemoveFromPrimary;
 
-            primaryInformationTiles.onItemTransfered += AddToPrimary;
+            primaryInformationTiles.onItemTransferred += AddToPrimary;
             primaryInformationTiles.onItemRemoved += PrimaryItemRemoved;
         }
 
@@ -49,9 +49,9 @@ namespace Repast.UI
         /// Raised when a tile is dropped into the primary list. It mirrors the move into scenario
         /// progress and shows the hint only while that list is empty.
         /// </summary>
-        private void AddToPrimary(GameObject arg1, RearrangeableLayoutGroup arg2)
+        private void AddToPrimary(GameObject item, RearrangeableLayoutGroup targetGroup)
         {
-            var data = arg1.GetComponent<InformationNoteCollectedData>().Information;
+            var data = item.GetComponent<InformationNoteCollectedData>().Information;
             ScenarioController.Instance.scenarioProgress.primaryInformation.Add(data);
 
             primaryCluesHint.gameObject.SetActive(primaryInformationTiles.items.Count == 0);
@@ -61,9 +61,9 @@ namespace Repast.UI
         /// Raised when a tile moves into the included list, which means it has left the primary
         /// list.
         /// </summary>
-        private void RemoveFromPrimary(GameObject arg1, RearrangeableLayoutGroup arg2)
+        private void RemoveFromPrimary(GameObject item, RearrangeableLayoutGroup targetGroup)
         {
-            var data = arg1.GetComponent<InformationNoteCollectedData>().Information;
+            var data = item.GetComponent<InformationNoteCollectedData>().Information;
             ScenarioController.Instance.scenarioProgress.primaryInformation.Remove(data);
 
             primaryCluesHint.gameObject.SetActive(primaryInformationTiles.items.Count == 0);
@@ -95,9 +95,9 @@ namespace Repast.UI
         /// Keeps the order in scenario progress in step with the order the player drags into the
         /// included list.
         /// </summary>
-        private void IncludedItemMoved(GameObject gameObject, int newPosition)
+        private void IncludedItemMoved(GameObject item, int newPosition)
         {
-            var data = gameObject.GetComponent<InformationNoteCollectedData>().Information;
+            var data = item.GetComponent<InformationNoteCollectedData>().Information;
             ScenarioController.Instance.scenarioProgress.SetOrder(data, newPosition);
         }
 
@@ -110,7 +110,7 @@ namespace Repast.UI
             includedInformationTiles.onItemMoved += IncludedItemMoved;
         }
 
-        private void IgnoredItemMoved(GameObject gameObject, int newPosition)
+        private void IgnoredItemMoved(GameObject item, int newPosition)
         {
 
         }
@@ -121,14 +121,14 @@ namespace Repast.UI
         /// </summary>
         private void Cleanup()
         {
-            var primaryItems = new List<RearrangeableLayoutGroup_Item>(includedInformationTiles.items);
-            foreach (var item in primaryItems)
+            var includedItems = new List<RearrangeableLayoutGroup_Item>(includedInformationTiles.items);
+            foreach (var item in includedItems)
             {
                 includedInformationTiles.RemoveItem(item, true);
             }
 
-            var secondaryItems = new List<RearrangeableLayoutGroup_Item>(primaryInformationTiles.items);
-            foreach (var item in secondaryItems)
+            var primaryItems = new List<RearrangeableLayoutGroup_Item>(primaryInformationTiles.items);
+            foreach (var item in primaryItems)
             {
                 primaryInformationTiles.RemoveItem(item, true);
             }

@@ -228,13 +228,13 @@ namespace Repast.UI
             // At the very first time you do this, we will show you some extra information
             if (ScenarioController.Instance.scenarioProgress.RelevantInformation.Count == 0 && ScenarioController.Instance.scenarioProgress.GetIgnoredInformationData().Count == 0)
             {
-                var doneFlag = true;
+                var waitingForPopup = true;
                 Popup.Show("", LocalizationSystem.Localization.Instance.GetLocalizedString("InvestigationIntro"), () =>
                 {
-                    doneFlag = false;
+                    waitingForPopup = false;
                 });
 
-                yield return new WaitWhile(() => doneFlag);
+                yield return new WaitWhile(() => waitingForPopup);
             }
 
 

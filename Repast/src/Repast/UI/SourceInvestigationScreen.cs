@@ -81,7 +81,7 @@ namespace Repast.UI
 
             base.Show();
             sourceName.text = LocalizationSystem.Localization.Instance.GetLocalizedString(source.name);
-            GetUnaquiredInformationData();
+            GetUnacquiredInformationData();
 
             picture.Set(source);
 
@@ -155,21 +155,21 @@ namespace Repast.UI
             var relevantInformation = ScenarioController.Instance.scenarioProgress.RelevantInformation;
             var ignoredInformation = ScenarioController.Instance.scenarioProgress.GetIgnoredInformationData();
 
-            foreach(var ie in informationNotes)
+            foreach(var note in informationNotes)
             {
                 // Neutral information always counts as correct, whichever pile it went to.
-                if(ie.Information.informationScore == 0)
+                if(note.Information.informationScore == 0)
                 {
                     score++;
                 }
 
                 // Positive information is correct only on the relevant pile and negative only on
                 // the ignored pile; unsorted notes don't count.
-                if (ie.Information.informationScore > 0 && relevantInformation.Contains(ie.Information))
+                if (note.Information.informationScore > 0 && relevantInformation.Contains(note.Information))
                 {
                     score++;
                 }
-                else if(ie.Information.informationScore < 0 && ignoredInformation.Contains(ie.Information))
+                else if(note.Information.informationScore < 0 && ignoredInformation.Contains(note.Information))
                 {
                     score++;
                 }
@@ -219,11 +219,9 @@ namespace Repast.UI
         }
 
 
-        private void GetUnaquiredInformationData()
+        private void GetUnacquiredInformationData()
         {
-            var acquiredInformationData = ScenarioController.Instance.scenarioProgress.GetUnaquiredInformationData(source);
-
-            unacquiredInformation = acquiredInformationData.ToList();
+            unacquiredInformation = ScenarioController.Instance.scenarioProgress.GetUnacquiredInformationData(source).ToList();
         }
 
         public override Queue<Tutorial.Hint> GetTutorial()

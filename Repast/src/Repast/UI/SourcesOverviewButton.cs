@@ -81,7 +81,7 @@ namespace Repast.UI
         {
             nameArrow.localScale = Vector3.zero;
             descriptionArea.localScale = Vector3.zero;
-            polaroid.localScale = Vector3.one * 0;
+            polaroid.localScale = Vector3.zero;
         }
 
         void SetOpen(bool open)

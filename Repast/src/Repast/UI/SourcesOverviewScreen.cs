@@ -60,45 +60,44 @@ namespace Repast.UI
         {
             ClearOldButtons();
 
-            var data = ScenarioController.Instance.SelectedScenario;
-            Rect verticalRect = data.GetContentRect();
+            var scenario = ScenarioController.Instance.SelectedScenario;
+            Rect contentRect = scenario.GetContentRect();
 
             // The content size is the scenario rect scaled up plus the border on both sides; a
             // 10×5 rect becomes 2600×2300.
-            contentParent.sizeDelta = verticalRect.size * scale;
+            contentParent.sizeDelta = contentRect.size * scale;
             contentParent.sizeDelta += new Vector2(2 * border, 2 * border);
 
-            if (data.sources.Any())
+            if (scenario.sources.Any())
             {
-                foreach (var source in data.sources)
+                foreach (var source in scenario.sources)
                 {
-                    SourcesOverviewButton b = Instantiate(sourcesOverviewButtonPrefab, contentParent);
+                    SourcesOverviewButton button = Instantiate(sourcesOverviewButtonPrefab, contentParent);
 
                     // Source positions are shifted so the rect minimum lands at (border, border).
-                    b.transform.localPosition = (source.transform.localPosition - (Vector3)verticalRect.min) * scale + new Vector3(border, border, 0);
-                    b.Setup(source);
-                    sourceOverviewButtons.Add(source, b);
+                    button.transform.localPosition = (source.transform.localPosition - (Vector3)contentRect.min) * scale + new Vector3(border, border, 0);
+                    button.Setup(source);
+                    sourceOverviewButtons.Add(source, button);
                 }
 
                 // First() throws if no source has OpenFromStart set.
-                SnapToSource(data.sources.First(s => s.OpenFromStart), false);
+                SnapToSource(scenario.sources.First(s => s.OpenFromStart), false);
 
             }
         }
 
         void ClearOldButtons()
         {
-            foreach (var source in sourceOverviewButtons)
+            foreach (var entry in sourceOverviewButtons)
             {
-                Destroy(source.Value.gameObject);
+                Destroy(entry.Value.gameObject);
             }
             sourceOverviewButtons.Clear();
         }
 
         public void SnapToSource(SourceData sourceData, bool animate)
         {
-            var sourceDataButton = sourceOverviewButtons[sourceData];
-            SnapToSource(sourceDataButton, animate);
+            SnapToSource(sourceOverviewButtons[sourceData], animate);
         }
 
         public void SnapToSource(SourcesOverviewButton sourceDataButton, bool animate)

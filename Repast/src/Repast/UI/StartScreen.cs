@@ -34,9 +34,9 @@ namespace Repast.UI
         /// The visible option text is what selects the language key, so the labels in the dropdown
         /// must match these cases exactly. Any unmatched label falls back to Norwegian.
         /// </summary>
-        private void LanguageChanged(int arg0)
+        private void LanguageChanged(int index)
         {
-            switch (languageSelection.options[arg0].text)
+            switch (languageSelection.options[index].text)
             {
                 case "English":
                     Localization.Instance.SetLanguage("english");

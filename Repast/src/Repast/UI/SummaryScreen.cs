@@ -71,8 +71,7 @@ namespace Repast.UI
         public override void Show(bool animate = true, Action onDone = null)
         {
             base.Show(animate, onDone);
-            string balanceEvaluationString = ScoreEvaluation.GetDWScoreString();
-            balanceEvaluationText.text = balanceEvaluationString;
+            balanceEvaluationText.text = ScoreEvaluation.GetDWScoreString();
             rankText.text = ScoreEvaluation.GetRankText();
 
             abstractText.text = AbstractGeneration.GetAbstract(ScenarioController.Instance.scenarioProgress.primaryInformation);

@@ -71,14 +71,14 @@ namespace Repast.UI
         /// </summary>
         private void ClickedHelp()
         {
-            TutorialSystem.Instance.StartTutorial(GetTurotialScreen().GetTutorial());
+            TutorialSystem.Instance.StartTutorial(GetTutorialScreen().GetTutorial());
         }
 
         /// <summary>
         /// Checked in priority order: collected data first, then credibility, then investigation,
         /// falling back to this screen.
         /// </summary>
-        private ScreenBase GetTurotialScreen()
+        private ScreenBase GetTutorialScreen()
         {
             if(ScreenController.Instance.GetScreen<CollectedDataScreen>().IsOpen)
             {
@@ -99,10 +99,9 @@ namespace Repast.UI
         /// The argument is ignored; the gauge is recomputed from scratch on every gathered or
         /// ignored item.
         /// </summary>
-        private void UpdateDWScore(InformationData obj)
+        private void UpdateDWScore(InformationData information)
         {
-            float w = ScoreEvaluation.GetDWScore();
-            dwScoreSlider.value = w;
+            dwScoreSlider.value = ScoreEvaluation.GetDWScore();
         }
 
         /// <summary>

@@ -147,7 +147,7 @@ namespace Repast.Utilities
             var sourcePolaroid = CreateSourcePolaroid(source.sprite.texture);
             var sourceImage = iTextSharp.text.Image.GetInstance(sourcePolaroid.EncodeToPNG());
             UnityEngine.Object.Destroy(sourcePolaroid);
-            var sourceType = new Paragraph(LocalizedEnums.Get(source.type), smallBodyFont){Alignment = 1};
+            var sourceType = new Paragraph(LocalizedEnums.Get(source.type), smallBodyFont){Alignment = Element.ALIGN_CENTER};
             polaroidLayout.AddElement(sourceImage);
             polaroidLayout.AddElement(sourceType);
 
@@ -177,11 +177,11 @@ namespace Repast.Utilities
             {
                 credibilityString = Localization.Instance.GetLocalizedString("VeryHigh");
             }
-            var credibilityElement = new Paragraph(Localization.Instance.GetLocalizedString("Credibility") + ": " + credibilityString, bodyFont){Alignment = 2};
+            var credibilityElement = new Paragraph(Localization.Instance.GetLocalizedString("Credibility") + ": " + credibilityString, bodyFont){Alignment = Element.ALIGN_RIGHT};
             titleCredibilityLayout.AddElement(new Paragraph(Localization.Instance.GetLocalizedString(source.name), h2Font), 0.75f);
             // The two column weights add up to more than 1, so they act as relative weights rather
             // than fractions.
-            titleCredibilityLayout.AddElement(credibilityElement, 0.4f, 5);
+            titleCredibilityLayout.AddElement(credibilityElement, 0.4f, Element.ALIGN_MIDDLE);
 
             var bodySplitter = new PdfDiv
             {
@@ -199,13 +199,13 @@ namespace Repast.Utilities
 
         private static void CreateFrontPage(Document document)
         {
-            var relevantInformation = Repast.Controllers.ScenarioController.Instance.scenarioProgress.primaryInformation;
+            var primaryInformation = Repast.Controllers.ScenarioController.Instance.scenarioProgress.primaryInformation;
             string scoreString = ScoreEvaluation.GetDWScoreString();
             string rankString = ScoreEvaluation.GetRankText();
 
-            var evaluationKeyElement = new Paragraph(Localization.Instance.GetLocalizedString("YourEvaluationTitle"), bodyFont){Alignment = 1};
-            var rankElement = new Paragraph(rankString, h2Font){Alignment = 1};
-            var scoreElement = new Paragraph(scoreString, bodyFont){Alignment = 1};
+            var evaluationKeyElement = new Paragraph(Localization.Instance.GetLocalizedString("YourEvaluationTitle"), bodyFont){Alignment = Element.ALIGN_CENTER};
+            var rankElement = new Paragraph(rankString, h2Font){Alignment = Element.ALIGN_CENTER};
+            var scoreElement = new Paragraph(scoreString, bodyFont){Alignment = Element.ALIGN_CENTER};
 
             var titleSpacing = new PdfDiv
             {
@@ -219,7 +219,7 @@ namespace Repast.Utilities
             document.Add(new Paragraph(Localization.Instance.GetLocalizedString("Abstract"), h1Font));
 
             document.Add(afterSpacing);
-            document.Add(new Paragraph(AbstractGeneration.GetAbstract(relevantInformation), bodyFont));
+            document.Add(new Paragraph(AbstractGeneration.GetAbstract(primaryInformation), bodyFont));
             document.Add(titleSpacing);
 
             document.Add(evaluationKeyElement);
@@ -253,7 +253,7 @@ namespace Repast.Utilities
         private static IElement AddInformation(InformationData information)
         {
             iTextSharp.text.Image image = PdfUtilities.Texture2DToImage(information.source.GetTypeIcon().texture);
-            var informationType = new Paragraph(LocalizedEnums.Get(information.informationType), bodyFont){Alignment = 2};
+            var informationType = new Paragraph(LocalizedEnums.Get(information.informationType), bodyFont){Alignment = Element.ALIGN_RIGHT};
             var informationText = new Paragraph(Localization.Instance.GetLocalizedString(information.infoKey) + " (" + Localization.Instance.GetLocalizedString("Source") + ": " + Localization.Instance.GetLocalizedString(information.source.name) + ")", bodyFont);
             var row = new HorizontalLayout(10f);
             row.AddElement(image, 1f);
@@ -286,8 +286,8 @@ namespace Repast.Utilities
         /// </summary>
         private static Texture2D CreateSourcePolaroid(Texture2D picture)
         {
-            const int resizedHeight = 145;
-            const int resizedWidth = 150;
+            const int resizedWidth = 145;
+            const int resizedHeight = 150;
 
             Texture2D polaroid = Resources.Load<Texture2D>("PdfImages/polaroid");
             Texture2D newTexture = new Texture2D(polaroid.width, polaroid.height);
@@ -298,9 +298,9 @@ namespace Repast.Utilities
             newTexture.SetPixels(
                 9,
                 43,
-                resizedHeight,
                 resizedWidth,
-                GetResized(picture, resizedHeight, resizedWidth)
+                resizedHeight,
+                GetResized(picture, resizedWidth, resizedHeight)
             );
 
             return newTexture;

@@ -61,8 +61,8 @@ namespace Repast.Utilities
 
             // With no information in the scenario, or no sources rated and nothing processed, the
             // share counts as zero.
-            float utilizationPercent = totalProcessableInfo == 0 ? 0f : (float)totalInfoProcessed / (float)totalProcessableInfo;
-            float scorePercent = maxPossibleScore == 0 ? 0f : (float)finalScore / (float)maxPossibleScore;
+            float utilizationPercent = totalProcessableInfo == 0 ? 0f : (float)totalInfoProcessed / totalProcessableInfo;
+            float scorePercent = maxPossibleScore == 0 ? 0f : (float)finalScore / maxPossibleScore;
 
             float utilizationWeight = 0.3f; // 30% factored grade
             float knowledgeWeight = 0.7f; // 70% factored grade
