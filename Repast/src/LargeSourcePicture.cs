@@ -38,7 +38,7 @@ public class LargeSourcePicture : MonoBehaviour
         image.sprite = sourceData.sprite;
         
         SetBackgroundInformationText(sourceData);
-        SetCredibilitySlider(sourceData);
+        SetCredibilityText(sourceData);
     }
 
     private void SetBackgroundInformationText(SourceData sourceData)
@@ -56,7 +56,7 @@ public class LargeSourcePicture : MonoBehaviour
         backgroundInfo.text = backgroundInformationText;
     }
 
-    private void SetCredibilitySlider(SourceData sourceData)
+    private void SetCredibilityText(SourceData sourceData)
     {
         // If the player has no estimate for this source, the credibility text is left as it is.
         if (!ScenarioController.Instance.scenarioProgress.EstimatedCredibility.ContainsKey(sourceData))

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Repast.Controllers;
+using Repast.Utilities;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -54,7 +55,7 @@ namespace Repast.UI {
             int distance = Mathf.Abs(targetCredibility - selectedToggle);
 
             int score = 2 - distance;
-            score *= 10;
+            score *= ScoreEvaluation.scoreMultiplier;
 
             ScenarioController.Instance.Score += score;
             ScoreEffect.Show(toggles[selectedToggle].transform.position, score, credibilityDescription, this.transform.parent, new Vector3(0f, 150f, 0f));

@@ -1,6 +1,7 @@
 using System;
 using LightweightEase;
 using Repast.Controllers;
+using Repast.Utilities;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -103,7 +104,7 @@ namespace Repast.UI
         {
             // Relevant earns the note's score times ten; for example a score of 3 gives +30 and a
             // score of -2 gives -20.
-            var scoreValue = informationNote.Information.informationScore * 10;
+            var scoreValue = informationNote.Information.informationScore * ScoreEvaluation.scoreMultiplier;
 
             ScoreEffect.Show(relevantDataSpot.position + new Vector3(-1, 0, 0), scoreValue, LocalizationSystem.Localization.Instance.GetLocalizedString(informationNote.Information.relevanceDescription), transform.parent, new Vector3(0, 200, 0));
 
@@ -130,7 +131,7 @@ namespace Repast.UI
         {
             // Ignoring flips the sign: a score of 3 costs 30 and a score of -2 earns 20, so
             // correctly ignoring negative information pays.
-            var scoreValue = -informationNote.Information.informationScore * 10;
+            var scoreValue = -informationNote.Information.informationScore * ScoreEvaluation.scoreMultiplier;
 
             ScoreEffect.Show(ignoreDataSpot.position + new Vector3(1, 0, 0), scoreValue, LocalizationSystem.Localization.Instance.GetLocalizedString(informationNote.Information.relevanceDescription), transform.parent, new Vector3(0, 200, 0));
 

@@ -17,8 +17,8 @@ namespace Repast.UI {
             openScenarioListButton.onClick.AddListener(scenarioSelectionScreen.OpenScenariosList);
 
             foreach (var scenarioData in ScenarioController.Instance.scenarioDatas) {
-                var scenarioInstance = Instantiate(scenarioListButtonPrefab, scenarioListButtonParent);
-                scenarioInstance.Setup(scenarioSelectionScreen, scenarioData);
+                var scenarioListButton = Instantiate(scenarioListButtonPrefab, scenarioListButtonParent);
+                scenarioListButton.Setup(scenarioSelectionScreen, scenarioData);
             }
         }
     }

@@ -178,7 +178,7 @@ namespace Repast.UI
             button.Reveal(data);
             SetButtonsInteractable(true, button);
             // Each revealed fact can narrow the credibility range the player is allowed to choose.
-            ApplyLimitToSlider(data.credibilityIndicator);
+            ApplyLimitToToggles(data.credibilityIndicator);
             ScenarioController.Instance.scenarioProgress.UnlockBackgroundInformation(sourceData, data);
         }
 
@@ -193,7 +193,7 @@ namespace Repast.UI
             }
         }
 
-        public void ApplyLimitToSlider(RangedFloat range)
+        public void ApplyLimitToToggles(RangedFloat range)
         {
             credibilityToggleGroup.ApplyLimit(range);
         }

@@ -199,12 +199,12 @@ namespace Repast.UI
 
             // Child sources not yet unlocked are unlocked on leaving; their names are shown in a
             // popup, and the map comes back once it is closed.
-            var newAreas = source.GetChildSources().Where((s) => { return !ScenarioController.Instance.scenarioProgress.UnlockedSources.Contains(s); }).ToList();
+            var newSources = source.GetChildSources().Where((s) => { return !ScenarioController.Instance.scenarioProgress.UnlockedSources.Contains(s); }).ToList();
             
-            if (newAreas.Count > 0)
+            if (newSources.Count > 0)
             {
                 var text = LocalizationSystem.Localization.Instance.GetLocalizedString("UnlockedNewSources") + "\n";
-                foreach (var sourceData in newAreas)
+                foreach (var sourceData in newSources)
                 {
                     text += "\n - " + LocalizationSystem.Localization.Instance.GetLocalizedString(sourceData.name);
                     ScenarioController.Instance.scenarioProgress.UnlockSource(sourceData);
