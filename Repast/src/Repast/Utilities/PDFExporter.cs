@@ -145,7 +145,7 @@ namespace Repast.Utilities
 
             var polaroidLayout = new VerticalLayout(-25f);
             var sourcePolaroid = CreateSourcePolaroid(source.sprite.texture);
-            var sourceImage = iTextSharp.text.Image.GetInstance(sourcePolaroid.EncodeToPNG());
+            var sourceImage = PdfUtilities.Texture2DToImage(sourcePolaroid);
             UnityEngine.Object.Destroy(sourcePolaroid);
             var sourceType = new Paragraph(LocalizedEnums.Get(source.type), smallBodyFont){Alignment = Element.ALIGN_CENTER};
             polaroidLayout.AddElement(sourceImage);
